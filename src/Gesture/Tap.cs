@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Gesture {
+	public class Tap : MonoBehaviour, IPointerClickHandler
+	{
+		public int numberOfTap;
+		public float delay;
+		private float time;
+		private int currentTap;
+
+		public delegate void TapEvent();
+
+		public TapEvent OnSetTapAction;
+		public TapEvent OnSingleTapAction;
+
+		/// <summary>
+		/// A tap inside delay seconds of the last single tap, once the count reaches numberOfTap,
+		/// fires the set action and resets the count; any other tap restarts the timer and fires
+		/// the single action.
+		/// </summary>
+		public void OnPointerClick(PointerEventData eventData)
+		{
+			currentTap++;
+
+			// The count is not reset on a slow tap, so earlier taps still count toward
+			// numberOfTap.
+			if (Time.time - time < delay && currentTap >= numberOfTap) {
+
+				currentTap = 0;
+		        OnSetTapAction ();
+
+			}
+		    else
+		    {
+		        time = Time.time;
+
+		        OnSingleTapAction();
+		    }
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using thelab.mvc;
+
+public class MTAudio : AudioComponent<GameAudioType>
+{
+
+}

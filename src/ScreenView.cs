@@ -1,0 +1,42 @@
+using UnityEngine;
+using thelab.mvc;
+
+public class ScreenView : View<MagiTech>
+{
+	private Vector2 m_start_pos;
+	private void Start()
+	{
+		// Remembered so that Cull(false) can put the screen back where it was laid out.
+		m_start_pos = GetComponent<RectTransform>().anchoredPosition;
+	}
+	/// <summary>
+	/// Hides by moving the screen 10000 units right instead of deactivating it. A positive delay
+	/// reruns this after d seconds.
+	/// </summary>
+	public void Cull(bool p_flag, float d = 0)
+	{
+		if(d <= 0)
+		{
+			GetComponent<RectTransform>().anchoredPosition = p_flag ? new Vector2(10000, 0) : m_start_pos;
+		}
+		else
+		{
+			GameSingletonView.SimpleCoroutine(()=>{Cull(p_flag);}, d);
+		}
+	}
+	public virtual void Hide()
+	{
+		CanvasGroup exam_group = GetComponent<CanvasGroup>();
+		Utility.UIUtility.Fade(exam_group, 0);
+		exam_group.blocksRaycasts = exam_group.interactable = false;
+		// Culled 0.1 s later so the fade-out has time to show first.
+		Cull(true, 0.1f);
+	}
+	public virtual void Show()
+	{
+		CanvasGroup exam_group = GetComponent<CanvasGroup>();
+		Utility.UIUtility.Fade(exam_group, 1);
+		exam_group.blocksRaycasts = exam_group.interactable = true;
+		Cull(false);
+	}
+}
