@@ -1,14 +1,6 @@
 using UnityEngine;
 using thelab.mvc;
 using UnityEngine.UI;
-public enum ContextType
-{
-	None,
-	BuildMain,
-	BuildCivil,
-	BuildMilitary,
-	BuildEducation
-}
 public class Context : View<MagiTech>
 {
 	public ContextType type;

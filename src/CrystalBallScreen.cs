@@ -22,14 +22,14 @@ public class CrystalBallScreen :View<MagiTech>
 	/// </summary>
 	public virtual void Show (float p_delay = 0f)
 	{
-		group.Fade (1f, 0.5f);
+		UIUtility.Fade (group, 1f, 0.5f);
 		group.blocksRaycasts = true;
 		group.interactable = true;
 	}
 
 	public virtual void Hide (float p_delay = 0f)
 	{
-		group.Fade (0f, 0.3f);
+		UIUtility.Fade (group, 0f, 0.3f);
 		group.blocksRaycasts = false;
 		group.interactable = false;
 	}

@@ -2,17 +2,6 @@ using UnityEngine;
 using thelab.mvc;
 using DG.Tweening;
 using Utility;
-public enum FrameType
-{
-	None,
-	Shop,
-	Quest,
-	Army,
-	Setting,
-	Progress,
-	PrevProgress,
-	Library
-}
 public class Frame : View<MagiTech>
 {
 	public FrameType type;

@@ -83,7 +83,7 @@ public class GameController : Controller< MagiTech >
 		case "village.node@click":
 			ButtonView v_BtnView = p_target as ButtonView;
 			StringTag v_StrTag = v_BtnView.GetComponent<StringTag>();
-			string[] v_AssetGuids = v_StrTag.tagList;
+			var v_AssetGuids = v_StrTag.tagList;
 			string r_Guid = v_AssetGuids[0];
 			VillageAsset v_VillageAsset = app.model.game.database.FindByGUID<VillageAsset>(r_Guid);
 

@@ -89,7 +89,7 @@ public class OpponentModel : SellerModel {
             SpellAsset asset = app.model.game.database.FindByName<SpellAsset>(name);
             int select_index = (int)json.GetField("select_index").n;
             SpellController spellCtrl = app.controller.game.village.spellCtrl;
-            SpellModel spellHndler = spellCtrl.spellHandler;
+            SpellHandler spellHndler = spellCtrl.spellHandler;
            
             
             spellHndler.ImmediateEffectSpell(this, asset, select_index, vm, json);

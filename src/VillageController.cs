@@ -142,7 +142,7 @@ public class VillageController:Controller<MagiTech> {
 				m_game.RefreshSegment();
 				UpdateStore();
 				app.view.audio.Play<GameAudioType>(GameAudioType.Hero_Click, -1);
-				app.view.ui.tutorial.Set(TutorialStep.Page.MainUITrade4, m_village.current);
+				app.view.ui.tutorial.Set(TutorialStep.Page.MainUITrade4, m_village.current, 1);
 			}
 		}
 			break;
@@ -251,7 +251,7 @@ public class VillageController:Controller<MagiTech> {
 			m_village.player.coins = m_village.current.coin;
 			m_village.player.mana = 0;
 			m_village.opponent.mana = 0;
-			app.view.ui.tutorial.Set(TutorialStep.Page.MainUITrade1, m_village.current);
+			app.view.ui.tutorial.Set(TutorialStep.Page.MainUITrade1, m_village.current, 1);
 			app.view.ui.tutorial.Set(TutorialStep.Page.Level2Trade, m_village.current, 2);
 			app.view.ui.tutorial.Set(TutorialStep.Page.MainUIProduce,m_village.current,3);
 			app.view.ui.tutorial.Set(TutorialStep.Page.MainUISpell1, m_village.current, 4);

@@ -132,7 +132,7 @@ public class VillageResultView : VillageViewTemplate
     {
         float win_alpha = p_flag ? 1 : 0;
         float lose_alpha = p_flag ? 0 : 1;
-        app.view.audio.Play(p_flag ? GameAudioType.Win : GameAudioType.Lose);
+        app.view.audio.Play(p_flag ? GameAudioType.Success : GameAudioType.Failure);
 
         CanvasGroup middle = Find<CanvasGroup>("background.win");
         middle.alpha = win_alpha;

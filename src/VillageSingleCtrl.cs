@@ -24,7 +24,7 @@ public class VillageSingleCtrl : VillageCtrlInterface
             {
                 opponent = vm.transform.FindChild("opponent").gameObject.AddComponent<OpponentAIBehavior>();
             }
-            opponent.SetOpponentSetting(vm.current.coin, vm.current.machine, vm.current.worker);
+            opponent.SetOpponentSetting(vm.current.coin, vm.current.machine, vm.current.worker, vm.current.mana);
         }
 
         vm.AssignPlayer(true);
