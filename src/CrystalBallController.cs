@@ -111,8 +111,8 @@ public class CrystalBallController : Controller<MagiTech>
 	}
 
 	/// <summary>
-	/// Pads the group with copies of its first chart so it holds duplicateNum entries, e.g. 3 gives
-	/// the first chart plus two copies. Zero or one adds nothing.
+	/// Pads the group with copies of its first chart, right after it, so it leads with duplicateNum
+	/// entries, e.g. 3 gives the first chart plus two copies. Zero or one adds nothing.
 	/// </summary>
 	public void OnAction(string p_to, int duplicateNum)
 	{
@@ -123,7 +123,7 @@ public class CrystalBallController : Controller<MagiTech>
 
 		for (int i = 0; i < duplicateNum - 1; i++)
 		{
-			crystalballGroup.Add(crystalballGroup[0]);
+			crystalballGroup.Insert(1, crystalballGroup[0]);
 		}
 	}
 

@@ -49,7 +49,7 @@ public class Fade : MonoBehaviour
 
 	public void Alpha (float p_alpha, float p_delay = 0f, float p_duration = NO_DURATION)
 	{
-		
+		alpha = p_alpha;
 	}
 
 	public void In (float p_delay = 0f, float p_duration = NO_DURATION)

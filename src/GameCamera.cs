@@ -78,6 +78,8 @@ public class GameCamera : MonoBehaviour {
 		var t_offset = offset;
 		t_offset.x = p_target.x;
 		t_offset.y = p_target.z;
+		zoom = p_zoom;
+		offset = t_offset;
 	}
 
 	private void Validate() {

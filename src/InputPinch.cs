@@ -15,9 +15,11 @@ public class InputPinch : thelab.mvc.View<MagiTech>
 
     if (Lean.LeanTouch.PinchScale < 0.95)
     {
+      Notify(N.Game.ZoomOut);
     }
     else if (Lean.LeanTouch.PinchScale > 1.05)
     {
+      Notify(N.Game.ZoomIn);
     }
     
 

@@ -120,9 +120,8 @@ public class InputView : View<MagiTech>
 			// double-click.
 			Notify("input.click");
 		}
-		// Presses are counted in pairs. The count resets after the second press whether or not it
-		// was fast enough. Presses at 1.00 and 1.25 s give a double-click; presses at 1.00 and
-		// 1.40 s give none, and the next press starts a new pair.
+		// Presses are counted in pairs. Presses at 1.00 and 1.25 s give a double-click; presses at
+		// 1.00 and 1.40 s give none, and the slow second press starts the next pair.
 		if(Input.GetKeyDown(KeyCode.Mouse0))
 		{
 			m_down_count++;
@@ -138,7 +137,7 @@ public class InputView : View<MagiTech>
 					Notify("input.double-click");
 				}
 				m_down_time = Time.time;
-				m_down_count = 0;
+				m_down_count = d <= 0.3f ? 0 : 1;
 			}
 		}
 	}

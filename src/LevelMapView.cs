@@ -17,6 +17,7 @@ public class LevelMapView : VillageViewTemplate
         // The next level to play is one past the number of recorded entries: with 3 records, level
         // 4 is open and levels 5 and up are locked.
         int begin = villageRecord.Count + 1;
+        app.model.game.village.nextUnlocked = villageRecord.Count;
         foreach (VillageAsset v in vList)
         {
             Transform node = Find<Transform>(v.map + ".nodes");

@@ -30,8 +30,7 @@ public class RecruitmentFrame : View<MagiTech>
     }
 
     private int salary{
-        // Subtracts seller.machine, not seller.worker, from the worker count.
-        get { return (tempWorker - seller.machine) * VillageModel.laborCost; }
+        get { return (tempWorker - seller.worker) * VillageModel.laborCost; }
     }
 
     private FactoryModal factory{
@@ -57,7 +56,7 @@ public class RecruitmentFrame : View<MagiTech>
 
     public void RefreshWorkerAddPanel ()
     {
-		var currentCost = (tempWorker - seller.machine) * VillageModel.laborCost;
+		var currentCost = (tempWorker - seller.worker) * VillageModel.laborCost;
         // Capacity is workers times 5 times (machines + 1), for example 2 workers and 1 machine
         // gives 20.
         Find<Text>("panel.info.capacity.field").text = (tempWorker * 5 * (tempMachine+1)).ToString();
@@ -80,9 +79,7 @@ public class RecruitmentFrame : View<MagiTech>
         {
             case "plus":
 				if (currentTab == "machine") {
-					// Checks the cost before the increment, so the machine added can push the cost
-					// above the coins held.
-					if (machine_cost > seller.coins) {
+					if (machine_cost + 100 > seller.coins) {
 						return;
 					}
 					tempMachine++;

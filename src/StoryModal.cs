@@ -14,7 +14,7 @@ public class StoryModal : Modal
 	public void Next()
 	{
 		// Page indices 0 to 3 are shown; the call after the fourth closes the modal.
-		if (page >= 3)
+		if (page >= 4)
 		{
 			app.view.ui.modal.Close();
 		}

@@ -111,8 +111,10 @@ public class VillageAnimVIew : View<MagiTech>
         }
 
         hudSold.text = sold.ToString();
-        // Throws if totalVisit passed to PreSet has no entry for this villager.
-        customerVisit.text = m_customerVisit[villager_index].ToString();
+        // A side that replays the other's sales (multiplayer) counted no visits: it shows 0.
+        int visits;
+        m_customerVisit.TryGetValue(villager_index, out visits);
+        customerVisit.text = visits.ToString();
         nextBT.gameObject.SetActive(true);
         // Waits frame by frame until Next sets the flag, then resets it for the next visit.
         while (true)

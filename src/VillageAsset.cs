@@ -53,12 +53,12 @@ public class VillageAsset : MagitechElement
 
 	/// <summary>
 	/// Each entry of willingToPay is one round, holding colon-separated integers with one value per
-	/// villager group, e.g. "3:0:5" gives group 2 a preset of 5. Any round index past the array
-	/// yields 0.
+	/// villager group, e.g. "3:0:5" gives group 2 a preset of 5. A round or group index past the
+	/// entries yields 0.
 	/// </summary>
 	public int GetPresetWillingToPay(int round, int villager_index)
 	{
-		if (round < willingToPay.Length && villager_index < willingToPay[round].Length)
+		if (round < willingToPay.Length && villager_index < willingToPay[round].Split(':').Length)
 		{
 			// Splits on ':' and parses the entry at villager_index, so every entry must be plain
 			// integers.

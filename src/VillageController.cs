@@ -201,9 +201,9 @@ public class VillageController:Controller<MagiTech> {
 			app.view.ui.hud.Hide(0f);
 			app.view.ui.village.levelMap.Show(0f);
 			app.view.ui.hud.SetMode(HudView.Mode.Village);
-			// On victory the next village's mana is given to the player and the unlock index
-			// advances even past the last village.
-			if (app.model.game.village.game.IsVictory()) {
+			// On victory (as the result showed it: the match's data is cleared by now) the next
+			// village's mana is given to the player and the unlock index advances even past the last village.
+			if (app.view.ui.village.result.victory) {
 				Log("Victory!");
 				int nextIndex = app.model.game.village.nextUnlocked;
 				Log("Next Village id[" + app.model.game.village.nextUnlocked + "]");
@@ -358,11 +358,12 @@ public class VillageController:Controller<MagiTech> {
 			m_game.state = VillageGameState.Idle;
 			break;
 
-		// Abort funnels into GameComplete so the result screen still appears.
+		// Abort funnels into GameComplete so the result screen still appears; the state stays
+		// GameAbort meanwhile, so the aborted match earns no stars.
 		case VillageGameState.GameAbort:
 			vCtrlView.GameAbort();
 			app.view.ui.modal.GetModal(ModalType.GamePause).Close();
-			m_game.state = VillageGameState.GameComplete;
+			OnStateChange(p_to, VillageGameState.GameComplete);
 			break;
 		}
 	}

@@ -128,8 +128,11 @@ public class VillageResultView : VillageViewTemplate
         Show(0f);
     }
 
+    public bool victory;
+
     public void SetVictory(bool p_flag)
     {
+        victory = p_flag;
         float win_alpha = p_flag ? 1 : 0;
         float lose_alpha = p_flag ? 0 : 1;
         app.view.audio.Play(p_flag ? GameAudioType.Success : GameAudioType.Failure);

@@ -6,9 +6,11 @@
 //   call PATH Component.Method [ARGS]  what a scene button would call; an argument naming a path gives that object
 //   type PATH TEXT                   type TEXT into the input field under PATH
 //   wait SECONDS                     let the game run SECONDS on the simulated clock
-//   show PATH                        print the texts under PATH
+//   show PATH                        print the texts under PATH (and group alphas, sprites, web pages, chart data,
+//                                    images on/off, locked buttons, sounds playing, the language)
 //   mouse X Y [down|up]              move the mouse, press or release its button
 //   scroll D, pinch SCALE            the mouse wheel and a two-finger pinch
+//   notifications on|off             print every notification the controllers hear
 // PATH is dotted from the application (view.ui.modal).
 using System;
 using System.Globalization;
@@ -93,6 +95,9 @@ namespace Boot
 				Host.Tick(Frame);
 				Lean.LeanTouch.PinchScale = 1;
 				return;
+			case "notifications":
+				Printer.on = w[1] == "on";
+				return;
 			default:
 				throw new ArgumentException("unknown command");
 			}
@@ -143,6 +148,11 @@ namespace Boot
 				return Enum.Parse(p_type, p_value);
 			if (p_type == typeof(GameObject))
 				return Scenes.Resolve(p_value);
+			if (p_type == typeof(Vector3) || p_type == typeof(Vector2))
+			{
+				float[] v = p_value.Split(',').Select(Float).ToArray();
+				return p_type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v[2]);
+			}
 			if (typeof(Component).IsAssignableFrom(p_type))
 				return Scenes.Resolve(p_value).GetComponent(p_type);
 			return System.Convert.ChangeType(p_value, p_type, Invariant);
@@ -161,8 +171,49 @@ namespace Boot
 				.Concat(components.OfType<InputField>().Select(t => t.text)).FirstOrDefault();
 			if (!string.IsNullOrEmpty(text))
 				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + ": " + text);
+			// What a text does not tell: a group's alpha, an image's sprite, a web view's page.
+			foreach (CanvasGroup group in components.OfType<CanvasGroup>())
+				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + " alpha: " + group.alpha.ToString("0.##", Invariant));
+			foreach (Image image in components.OfType<Image>().Where(i => i.sprite))
+				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + " sprite: " + image.sprite.name);
+			foreach (UniWebView web in components.OfType<UniWebView>())
+				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + " page" + (web.visible ? "" : " (hidden)") + ": " + web.url + " "
+					+ System.Text.RegularExpressions.Regex.Replace(web.content ?? "", "(<[^>]*>|\\s)+", " ").Trim());
+			// An image shown or hidden (or faded), a button locked, the sounds playing, the language.
+			string at = p_path.Length == 0 ? p_node.name : p_path;
+			foreach (Image image in components.OfType<Image>())
+				Console.WriteLine(at + " image: " + (!image.enabled ? "off" : image.color.a < 1 ? "alpha " + image.color.a.ToString("0.##", Invariant) : "on"));
+			foreach (Selectable button in components.OfType<Selectable>().Where(b => !b.interactable))
+				Console.WriteLine(at + " interactable: false");
+			foreach (AudioView audio in components.OfType<AudioView>())
+				Console.WriteLine(at + " playing: " + string.Join(", ", audio.playing.Select(p => p.Key + " " + p.Value.ToString("0.##", Invariant)))
+					+ "; listener volume: " + AudioListener.volume.ToString("0.##", Invariant));
+			foreach (SmartLocalization.LanguageManager lang in components.OfType<SmartLocalization.LanguageManager>())
+				Console.WriteLine(at + " language: " + lang.language);
+			// A chart's data: its axes (title, range, labels) and groups, each series' name and points.
+			Func<WMG_Axis, string> axis = a => "\"" + a.AxisTitleString + "\" " + a.AxisMinValue.ToString(Invariant) + ".." + a.AxisMaxValue.ToString(Invariant)
+				+ " [" + string.Join(",", a.axisLabels) + "]";
+			foreach (WMG_Axis_Graph graph in components.OfType<WMG_Axis_Graph>().Where(g => g.lineSeries.Count > 0))
+				Console.WriteLine(at + " graph " + graph.graphType + ": x " + axis(graph.xAxis) + ", y " + axis(graph.yAxis) + ", groups [" + string.Join(",", graph.groups) + "]");
+			foreach (WMG_Series series in components.OfType<WMG_Series>())
+				Console.WriteLine(at + " series " + series.seriesName + ": " + string.Join(" ", series.pointValues.Select(p => "(" + p.x.ToString(Invariant) + "," + p.y.ToString(Invariant) + ")")));
 			foreach (Transform child in p_node)
 				Show(child, (p_path.Length == 0 ? p_node.name : p_path) + "." + child.name);
+		}
+
+		/// <summary>
+		/// The start's listener under the application's controller: with `notifications on` it prints
+		/// every notification, so a run shows what the views sent.
+		/// </summary>
+		public class Printer : Controller
+		{
+			public static bool on;
+
+			public override void OnNotification(string p_event, UnityEngine.Object p_target, params object[] p_data)
+			{
+				if (on)
+					Console.WriteLine("notification " + p_event + (p_target ? " from " + p_target.name : ""));
+			}
 		}
 
 		/// <summary>

@@ -37,6 +37,7 @@ MagiTech: MagiTech
           ranking: VillageRankingView
       tutorial: TutorialView
       context: ContextView
+        extractor: Context
       fade: Fade
       main: VillageView
         game: VillageGameView
@@ -46,6 +47,7 @@ MagiTech: MagiTech
             player: TradeBoothView
             opponent: TradeBoothView
           crystalball: CrystalBallView
+            Scroll View: CrystallballScroll, ScrollRect
         result: VillageResultView
           reward: ResultRewardView
         level_map: LevelMapView
@@ -55,6 +57,15 @@ MagiTech: MagiTech
         dialog: DialogModal
         name: EnterNameModal
         scout: VillageScoutModal
+          tabs:
+            content:
+              info: CanvasGroup
+              event: CanvasGroup
+              competitor: CanvasGroup
+            toggles:
+              info: Toggle
+              event: Toggle
+              competitor: Toggle
         store: VillageGameStoreModal
         spell: VillageGameSpellModal
         pause: VillageGamePauseModal
@@ -64,22 +75,34 @@ MagiTech: MagiTech
             frame:
               produce: ProductionFrame
               recruitment: RecruitmentFrame
-              detail: ProductDetailFrame
+              product: ProductDetailFrame
         crystalball: CrystalBallModal
           layer:
             crystal_chart:
               side: CrystalBallInfo
               view: CrystalBallView
+                Scroll View: CrystallballScroll, ScrollRect
             library: CrystalballLibrary
         library: LibraryModal
           quiz: LibraryQuiz
         story: StoryModal
+          pages:
+            0: CanvasGroup
+            1: CanvasGroup
+            2: CanvasGroup
+            3: CanvasGroup
       frame: FrameView
         setting: SettingsFrame
         library: LibraryFrame
+          topics:
+            Demand:
+            Supply:
+            Monopoly:
+            PerfectComp:
+            Oligopoly:
     game: GameView
-      camera: GameCamera, Camera
-      input: InputView
+      camera: GameCamera, Camera, MouseClickParticleTest
+      input: InputView, InputPinch, Tap
       controller: VillageControlView
       singleton: GameSingletonView
   controller: MTController
@@ -109,6 +132,9 @@ MagiTech: MagiTech
 			{ "library", ModalType.Library }, { "story", ModalType.Story },
 		};
 		static readonly string[] HudHiding = { "crystalball", "library", "story" };
+
+		// Containers the scene held empty, whose rows the code adds itself: lookups among them answer strictly.
+		static readonly string[] Containers = { "view.ui.modal.factory.container.frame.produce.product_queue" };
 
 		public static MagiTech app;
 
@@ -168,10 +194,67 @@ MagiTech: MagiTech
 				modal.type = ModalTypes[modal.name];
 				modal.useBackground = true;
 				modal.hideHud = HudHiding.Contains(modal.name);
+				// Closed until opened: hidden and not clickable.
+				CanvasGroup group = modal.gameObject.AddComponent<CanvasGroup>();
+				group.alpha = 0;
+				group.interactable = group.blocksRaycasts = false;
+			}
+			// The modals' background starts transparent.
+			foreach (ModalView modals in root.GetComponentsInChildren<ModalView>(true))
+				modals.transform.Find("background").gameObject.AddComponent<UnityEngine.UI.Image>().color = new Color(0, 0, 0, 0);
+			// The chart scrolls: the content slides sideways, its charts 400 apart, centred on the view.
+			foreach (CrystallballScroll scroll in root.GetComponentsInChildren<CrystallballScroll>(true))
+			{
+				var rect = scroll.GetComponent<UnityEngine.UI.ScrollRect>();
+				rect.content = scroll.panel = (RectTransform)scroll.transform.Find("Viewport/Content");
+				rect.vertical = false;
+				scroll.m_distance = 400;
+			}
+			// The story's pages start hidden.
+			foreach (StoryModal story in root.GetComponentsInChildren<StoryModal>(true))
+				foreach (CanvasGroup page in story.transform.Find("pages").GetComponentsInChildren<CanvasGroup>(true))
+					page.alpha = 0;
+			// The camera's zoom and pan limits and the tap's count and delay, as the inspector held them.
+			// No game code sets a tap's actions (they are not serialized): the start logs them.
+			foreach (GameCamera camera in root.GetComponentsInChildren<GameCamera>(true))
+			{
+				camera.limitZoom = new GameCamera.Limit(5, 15);
+				camera.limitMinArea = new GameCamera.Limit2(new Vector2(-5, -5), new Vector2(5, 5));
+				camera.limitMaxArea = new GameCamera.Limit2(new Vector2(-20, -20), new Vector2(20, 20));
+			}
+			foreach (Gesture.Tap tap in root.GetComponentsInChildren<Gesture.Tap>(true))
+			{
+				tap.numberOfTap = 2;
+				tap.delay = 0.3f;
+				tap.OnSingleTapAction = () => Debug.Log("tap: single");
+				tap.OnSetTapAction = () => Debug.Log("tap: set");
+			}
+			root.transform.Find("controller").gameObject.AddComponent<Commands.Printer>();
+			foreach (string path in Containers)
+			{
+				string[] steps = path.Split('.');
+				Transform t = root.transform;
+				for (int i = 0; t != null && i < steps.Length - 1; i++)
+					t = t.Cast<Transform>().FirstOrDefault(c => c.name == steps[i]);
+				if (t != null)
+					Host.Strict(t.Find(steps[steps.Length - 1]));
 			}
 			var database = root.GetComponentInChildren<GameDatabaseModel>(true);
 			if (database)
+			{
 				Content.Load(database);
+				// The level map's village nodes: a star's fill is off until a record lights it.
+				LevelMapView map = root.GetComponentInChildren<LevelMapView>(true);
+				foreach (VillageAsset village in database.assets.OfType<VillageAsset>().Where(v => map))
+					for (int i = 0; i < 3; i++)
+						map.transform.Find(village.map + "/nodes/" + village.level + "/stars/" + i + "/fill").gameObject.AddComponent<UnityEngine.UI.Image>().enabled = false;
+				// The segment prefab's root holds a CanvasGroup: spells dropped on a segment find it
+				// as the parent whose sibling index names the segment (a blank prefab adds it asked).
+				GameObject segment = Resources.Load<GameObject>("Prefab/Village_Battle/segment_new");
+				segment.GetComponent<CanvasGroup>();
+				// Its villager picture shows the segment's purchase history while pressed.
+				segment.transform.Find("icon").gameObject.AddComponent<SegmentView>();
+			}
 			return app;
 		}
 
@@ -185,7 +268,8 @@ MagiTech: MagiTech
 			{
 				if (step.Length == 0)
 					continue;
-				t = t.Find(step);
+				// A space in a name is written "_" (commands are split at spaces).
+				t = t.Cast<Transform>().FirstOrDefault(c => c.name.Replace(' ', '_') == step) ?? t.Find(step);
 				if (t == null)
 					throw new ArgumentException("no object at " + p_path);
 			}

@@ -1,4 +1,7 @@
+using System;
+using System.Text;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class StartTests
@@ -7,11 +10,159 @@ public class StartTests
 	public void SplashLoadsTheMenuAfterFiveSeconds()
 	{
 		var app = Game.Start("splash");
-		Assert.NotNull(app.view.ui.splash);
+		Assert.Equal(70, app.view.ui.splash.field.anchoredPosition.y);
 		Game.Run("wait 4");
 		Assert.NotNull(app.controller.GetComponentInChildren<SplashController>());
 		Game.Run("wait 3");
 		Assert.False(app);
 		Assert.NotNull(Boot.Scenes.app.controller.GetComponentInChildren<MenuController>());
+	}
+
+	[Theory]
+	[InlineData("menu.campaign", false)]
+	[InlineData("menu.multiplayer", true)]
+	public void MenuLoadsTheGameSceneInTheChosenMode(string p_button, bool p_multi)
+	{
+		var menu = Game.Start("menu");
+		ServerController.isMultiMode = !p_multi;
+		Game.Run("click view.ui.menu " + p_button, "wait 0.5");
+		Assert.True(menu);
+		var app = Game.Run("wait 1");
+		Assert.False(menu);
+		Assert.NotNull(app.controller.GetComponentInChildren<GameController>());
+		Assert.Equal(p_multi, ServerController.isMultiMode);
+		if (p_multi)
+			Assert.Equal(app.model.game.database.FindAllByTags<VillageAsset>("village")[4], app.model.game.village.current);
+	}
+
+	// Node state on the level map: -1 locked, else the stars lit.
+	static int Node(MagiTech p_app, int p_level)
+	{
+		Transform node = p_app.view.ui.village.levelMap.transform.Find("plain/nodes/" + p_level);
+		if (node.Find("lock").GetComponent<Image>().enabled)
+		{
+			Assert.False(node.Find("circle").GetComponent<Button>().interactable);
+			return -1;
+		}
+		int stars = 0;
+		for (int i = 0; i < 3; i++)
+			stars += node.Find("stars/" + i + "/fill").GetComponent<Image>().enabled ? 1 : 0;
+		return stars;
+	}
+
+	[Theory]
+	[InlineData(null, 0f, "zh-TW", new[] { 0, -1, -1, -1, -1 })]
+	[InlineData("{\"village1\":{\"coins\":150,\"level\":1,\"star\":2}}", 0.5f, "en", new[] { 2, 0, -1, -1, -1 })]
+	public void GameSceneRestoresSettingsAndDrawsTheLevelMapFromTheRecord(string p_record, float p_volume, string p_lang, int[] p_nodes)
+	{
+		Game.Start("menu");
+		if (p_record != null)
+		{
+			PlayerPrefs.SetString("gameRecord", Convert.ToBase64String(Encoding.UTF8.GetBytes(p_record)));
+			PlayerPrefs.SetFloat("SoundVolume", p_volume);
+			PlayerPrefs.SetString("lang", p_lang);
+		}
+		var app = Game.Run("click view.ui.menu menu.campaign", "wait 3.5");
+		Assert.Equal(1, app.view.audio.playing["GameMusic"]);
+		Assert.Equal(p_record == null ? 1 : p_volume, AudioListener.volume);
+		Assert.Equal(p_lang, app.model.lang.language);
+		Assert.Equal(1, app.view.ui.village.levelMap.group.alpha);
+		for (int level = 1; level <= 5; level++)
+			Assert.Equal(p_nodes[level - 1], Node(app, level));
+	}
+
+	[Fact]
+	public void NodeSetsTheHudLevelAndNameAndTheHudGoesBackToTheMap()
+	{
+		var app = Game.Start("game_zh-tw");
+		PlayerPrefs.SetString("username", "Alice");
+		Game.Run("click view.ui.main.level_map.plain.nodes.1.circle village.node");
+		Assert.Equal("1", app.view.ui.hud.Find<Text>("stats.name.icon.level").text);
+		Assert.Equal("Alice", app.view.ui.hud.Find<Text>("stats.name.field").text);
+		Game.Run("click view.ui.scout.enter village.enter", "wait 1");
+		Assert.Equal(0, app.view.ui.village.levelMap.group.alpha);
+		Game.Run("click view.ui.hud.stats.close game-hud.village", "wait 1");
+		Assert.Equal(1, app.view.ui.village.levelMap.group.alpha);
+		Assert.Equal(0, app.view.ui.village.enter.group.alpha);
+	}
+
+	[Fact]
+	public void DialogHandsTheChosenOptionToItsCallback()
+	{
+		var app = Game.Start("game_zh-tw");
+		ModalView modals = app.view.ui.modal;
+		string chosen = null;
+		modals.Dialog("Exit", "Leave?", p_option => chosen = p_option, "Yes", "No");
+		Game.Run("wait 1");
+		Assert.Equal("No", modals.Find<Text>("dialog.content.buttons.1").text);
+		Assert.Equal(1, modals.GetModal<DialogModal>().group.alpha);
+		Game.Run("call view.ui.modal.dialog DialogModal.OnButtonClick view.ui.modal.dialog.content.buttons.1", "wait 1");
+		Assert.Equal("No", chosen);
+		Assert.Null(modals.current);
+		// A shortfall opens an error dialog; success opens none.
+		modals.ConsumeDialog(OperationResult.Success);
+		Assert.Null(modals.current);
+		foreach (var pair in new[] { Tuple.Create(OperationResult.NotEnoughMoney, "Coins"), Tuple.Create(OperationResult.NotEnoughMana, "Mana"),
+			Tuple.Create(OperationResult.NotEnoughResources, "Resources") })
+		{
+			modals.ConsumeDialog(pair.Item1);
+			Assert.Equal("Not enough " + pair.Item2 + "!", modals.Find<Text>("dialog.content.message").text);
+			Game.Run("click view.ui.modal.background modal.background");
+			Assert.Null(modals.current);
+		}
+	}
+
+	[Fact]
+	public void ModalStackDimsTheBackgroundHidesTheHudAndClosesFromTheTop()
+	{
+		var app = Game.Start("game_zh-tw");
+		ModalView modals = app.view.ui.modal;
+		Fade background = modals.transform.Find("background").GetComponent<Fade>();
+		Assert.True(background.alpha <= 0);
+		Game.Run("click view.ui.hud.buttons.story modal.story", "wait 1");
+		modals.ConsumeDialog(OperationResult.NotEnoughMoney);
+		Game.Run("wait 1");
+		Assert.Equal(new Modal[] { modals.GetModal<StoryModal>(), modals.GetModal<DialogModal>() }, modals.opened);
+		Assert.Equal(1, background.alpha);
+		Assert.Equal(0, app.view.ui.hud.group.alpha);
+		Game.Run("click view.ui.modal.background modal.background", "wait 1");
+		Assert.Equal(modals.GetModal<StoryModal>(), modals.current);
+		Assert.Equal(0, app.view.ui.hud.group.alpha);
+		Game.Run("click view.ui.modal.background modal.background", "wait 1");
+		Assert.Null(modals.current);
+		Assert.Equal(1, app.view.ui.hud.group.alpha);
+		Assert.Equal(0, modals.GetModal<StoryModal>().group.alpha);
+		// Each click asked for its sound, the story page for its own, the music faded up.
+		Assert.Equal(1, app.view.audio.playing["Click"]);
+		Assert.Contains("Click2", app.view.audio.played);
+		Assert.Equal(1, app.view.audio.playing["GameMusic"]);
+	}
+
+	[Fact]
+	public void HudModesCookieAndStats()
+	{
+		var app = Game.Start("game_zh-tw");
+		HudView hud = app.view.ui.hud;
+		app.model.game.village.current = app.model.game.database.FindAllByTags<VillageAsset>("village")[0];
+		hud.ShowCookie("hidden");
+		Assert.Equal("", hud.cookieField.text);
+		hud.SetMode(HudView.Mode.Default);
+		hud.ShowCookie("Sell hats!");
+		Game.Run("wait 0.5");
+		Assert.Equal("Sell hats!", hud.cookieField.text);
+		Assert.Equal(1, hud.cookie.alpha);
+		Assert.Equal(1, hud.Find<CanvasGroup>("buttons").alpha);
+		hud.HideCookie();
+		Assert.Equal(0, hud.cookie.alpha);
+		hud.SetCoins(120);
+		hud.SetWorkers(1);
+		hud.SetMana(3);
+		Assert.Equal(new[] { "120", "1/" + app.model.game.village.current.worker, "3" },
+			new[] { hud.coinsStatField.text, hud.worksStatField.text, hud.manaStatField.text });
+		hud.SetMode(HudView.Mode.VillageGame);
+		Assert.Equal(0, hud.group.alpha);
+		Assert.Equal(0, hud.Find<CanvasGroup>("buttons").alpha);
+		hud.SetMode(HudView.Mode.VillageEnter);
+		Assert.Equal("game-hud.village-return", hud.Find<thelab.mvc.ButtonView>("stats/close").notification);
 	}
 }

@@ -153,6 +153,7 @@ namespace Crystalball{
 						break;
 					
 					case Chart.IncomeStatement:											
+						if(isUpdate) continue;
 						IncomeState incomeChart = isUpdate ? obj.GetComponent<IncomeState> () : obj.AddComponent<IncomeState>();
 						incomeChart.Load(app.model.game.village);
 						break;					

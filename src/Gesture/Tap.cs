@@ -21,10 +21,11 @@ namespace Gesture {
 		/// </summary>
 		public void OnPointerClick(PointerEventData eventData)
 		{
+			// A slow tap starts the count again.
+			if (Time.time - time >= delay)
+				currentTap = 0;
 			currentTap++;
 
-			// The count is not reset on a slow tap, so earlier taps still count toward
-			// numberOfTap.
 			if (Time.time - time < delay && currentTap >= numberOfTap) {
 
 				currentTap = 0;

@@ -287,7 +287,7 @@ namespace UnityEngine
 		{
 			string ns = t.Namespace ?? "";
 			return ns == "UnityEngine" || ns.StartsWith("UnityEngine.") || ns.StartsWith("TMPro") || ns.StartsWith("DG")
-				|| ns == "" && (t.Name.StartsWith("WMG_") || t.Name.StartsWith("UniWebView"));
+				|| ns == "" && (t.Name.StartsWith("WMG_") || t.Name.StartsWith("UniWebView") || t == typeof(StringTag));
 		}
 	}
 

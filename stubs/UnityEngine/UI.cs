@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine API (headless): UnityEngine.UI (Graphic, Image, Text, Button, Toggle,
-// InputField, layout) and UnityEngine.Events (UnityEvent, UnityAction). Nothing is drawn; values are kept.
+// InputField, layout, ScrollRect) and UnityEngine.Events (UnityEvent, UnityAction). Nothing is drawn; values are kept.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -48,11 +48,18 @@ namespace UnityEngine.UI
 		public bool interactable = true;
 	}
 
-	public class Button : Selectable
+	/// <summary>A click calls the listeners while the button is interactable.</summary>
+	public class Button : Selectable, EventSystems.IPointerClickHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		[SerializeField] ButtonClickedEvent m_onClick = new ButtonClickedEvent();
 		public ButtonClickedEvent onClick { get { return m_onClick; } set { m_onClick = value; } }
+
+		public void OnPointerClick(EventSystems.PointerEventData eventData)
+		{
+			if (interactable && isActiveAndEnabled)
+				m_onClick.Invoke();
+		}
 	}
 
 	public class Toggle : Selectable
@@ -72,4 +79,16 @@ namespace UnityEngine.UI
 	}
 
 	public class GraphicRaycaster : MonoBehaviour { }
+
+	/// <summary>A drag moves the content by the pointer's movement along the scrolling axes.</summary>
+	public class ScrollRect : MonoBehaviour, EventSystems.IDragHandler
+	{
+		public RectTransform content;
+		public bool horizontal = true, vertical = true;
+
+		public void OnDrag(EventSystems.PointerEventData eventData)
+		{
+			content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0);
+		}
+	}
 }
