@@ -151,7 +151,7 @@ namespace Boot
 			if (p_type == typeof(Vector3) || p_type == typeof(Vector2))
 			{
 				float[] v = p_value.Split(',').Select(Float).ToArray();
-				return p_type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v[2]);
+				return p_type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
 			}
 			if (typeof(Component).IsAssignableFrom(p_type))
 				return Scenes.Resolve(p_value).GetComponent(p_type);

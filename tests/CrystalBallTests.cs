@@ -1,0 +1,203 @@
+// The crystal ball's forecast charts (job 13): opened in a match through the start's commands, then
+// the rules they rest on (pivot table, regression, demand rows, income statement).
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Utility;
+using Xunit;
+
+public class CrystalBallTests
+{
+	const string G = "view.ui.main.game.";
+	const string Chart = "view.ui.modal.crystalball.layer.crystal_chart.";
+	const string Content = Chart + "view.Scroll_View.Viewport.Content";
+
+	/// <summary>A match at Crossroads (level 5, every chart), the levels before it cleared; round 1 in play.</summary>
+	static MagiTech Match()
+	{
+		Game.Start("menu");
+		PlayerPrefs.SetString("username", "Alice");
+		PlayerPrefs.SetString("gameRecord", UtilityGroup.Base64Encode("{\"village1\":{\"star\":1},\"village2\":{\"star\":1},\"village3\":{\"star\":1},\"village4\":{\"star\":1}}"));
+		return Game.Run("click view.ui.menu.campaign menu.campaign", "wait 2", "click view.ui.main.level_map.plain.nodes.5.circle village.node", "wait 1",
+			"click view.ui.scout.enter village.enter", "wait 1", "click view.ui.main.enter.start village-enter.start", "wait 12");
+	}
+
+	static string Points(WMG_Series p_series)
+	{
+		return string.Join(" ", p_series.pointValues.Select(p => "(" + p.x.ToString(CultureInfo.InvariantCulture) + "," + p.y.ToString(CultureInfo.InvariantCulture) + ")"));
+	}
+
+	/// <summary>Opens the crystal ball, reads every chart (its series, or a table's cells), and optionally closes it.</summary>
+	static List<string> Open(bool p_close = true)
+	{
+		Game.Run("click view.ui.hud.crystal-ball game-hud.crystal-ball", "wait 1");
+		var lines = new List<string>();
+		foreach (Transform chart in Boot.Scenes.Resolve(Content).transform)
+		{
+			foreach (WMG_Series series in chart.GetComponentsInChildren<WMG_Series>())
+				lines.Add(chart.name + " " + series.seriesName + ": " + Points(series));
+			string cells = string.Join(",", chart.GetComponentsInChildren<Text>().Select(t => t.text));
+			if (cells.Length > 0)
+				lines.Add(chart.name + " table: " + cells);
+		}
+		if (p_close)
+			Game.Run("click view.ui.modal.crystalball.close modal.close");
+		return lines;
+	}
+
+	[Fact]
+	public void CrystalBallInAMatchHandsEveryChartItsData()
+	{
+		var app = Match();
+		var ctrl = app.controller.game.village.crystalballCtrl;
+		Assert.True(app.view.ui.village.game.crystalball.Find<Image>("glow").enabled);
+		var main = Open(false);
+		Assert.False(app.view.ui.village.game.crystalball.Find<Image>("glow").enabled);
+		Assert.Contains("Demand Human townsfolk: (1,14) (2,13) (3,12) (5,10) (6,9) (7,8) (8,6)", main);
+		Assert.Contains("Marginal Human townsfolk MR: (3,10) (5,7) (6,4) (7,2) (8,-8)", main);
+		Assert.Contains("Marginal MC: (0,3) (10,3)", main);
+		Assert.Contains("DemandTrend 1: (1,14) (2,10)", main);
+		Assert.Contains("IncomeStatement table: Round 1,0,0,15,0,15,-15,Revenue,Direct Mateirals,Direct Labour,Overhead,Total Cost,Profit Margin", main);
+		// The product filter, the title and description of the centred chart, the library page.
+		Game.Run("click " + Chart + "side.tabs.filter.grid.Potion", "wait 1");
+		Assert.Equal("(1,20) (2,18.5) (3,17) (4,15.5) (5,14) (7,11) (8,9.5) (9,8)", Points(Boot.Scenes.Resolve(Content + ".Demand.Series0").GetComponent<WMG_Series>()));
+		Game.Run("drag " + Chart + "view.Scroll_View crystalball.scroll -400 0", "wait 2");
+		Assert.Equal(app.model.lang.GetTextValue("chart.IncomeStatement.name"), app.view.ui.modal.GetModal<CrystalBallModal>().Find<Text>("layer.crystal_chart.view.Scroll View.title").text);
+		Assert.Equal(app.model.lang.GetTextValue("chart.IncomeStatement.desc"), Boot.Scenes.Resolve(Chart + "side.tabs.info.description").GetComponent<Text>().text);
+		Game.Run("click " + Content + ".Marginal crystalball.changeTab");
+		Assert.Equal(1, Boot.Scenes.Resolve("view.ui.modal.crystalball.layer.library").GetComponent<CanvasGroup>().alpha);
+		Assert.Equal(app.model.lang.GetTextValue("chart.Marginal.name"), Boot.Scenes.Resolve("view.ui.modal.crystalball.layer.library.frame.frame1.title.field").GetComponent<Text>().text);
+		Game.Run("click view.ui.modal.crystalball.close modal.close");
+
+		Game.Run("click " + G + "content.buttons.factory modal.factory");
+		var produce = Open();
+		Game.Run("click view.ui.modal.factory.close modal.close", "click " + G + "content.buttons.spells.items.sp-hire spell.cast");
+		var hire = Open();
+		Game.Run("click view.ui.modal.spell.close modal.close", "drop " + G + "villagers.customer.0 spell.customer " + G + "content.buttons.spells.items.sp-promotion");
+		var promotion = Open();
+		Game.Run("click view.ui.modal.spell.close modal.close");
+		// What the village's event modal and a Differentiation drop ask for.
+		ctrl.OnAction("Event");
+		var evt = Open();
+		ctrl.OnAction("Differentiation", 2);
+		var differentiation = Open();
+
+		Assert.Contains("Profit Human townsfolk: (5,24) (6,24) (7,29.5) (8,35) (9,35) (10,35) (11,31) (12,27) (13,19) (14,11)", produce);
+		Assert.Contains("ProductComparison table: Cost,3,5,8,Price,9,14,22,Margin,6,9,14,Shelf life,2,3,4,Hat,Potion,Wand", produce);
+		Assert.Contains("StaffAnalysis Labor Capacity: (0,0) (1,150) (2,300) (3,450)", hire);
+		Assert.Contains("LaborComparison table: Full time,5,3,5,Temp worker,3,1,5,Salary,Rounds,Capacity", hire);
+		Assert.Equal(new[] { "Regression Regression line: (0,2.047619) (5,50.61905)", "Regression Data: (0,2) (1,12) (2,20) (3,33) (4,41) (5,50)",
+			"Regression Regression line: (0,5.1904764) (5,87.4762)", "Regression Data: (0,5) (1,22) (2,38) (3,55) (4,70) (5,88)" }, promotion);
+		Assert.Contains("DemandShift Old: (1,14) (2,13) (3,11.5) (5,9.5) (6,7) (7,8) (8,5.5)", evt);
+		Assert.Contains("SegmentTrend Human: (1,10) (2,14) (3,17)", evt);
+		Assert.Contains("Bubble Orc: (0.8,1.6) (1.7,1.4)", differentiation);
+		Assert.Contains("CustomerComparison Hat: (1,0.6) (2,0.7)", differentiation);
+	}
+
+	static WMG_Axis_Graph Graph()
+	{
+		return new GameObject("graph").AddComponent<WMG_Axis_Graph>();
+	}
+
+	static JSONObject Row(string p_villager, float p_quantity, float p_price, string p_product)
+	{
+		return new JSONObject("{\"Villager\":\"" + p_villager + "\",\"Quantity\":" + p_quantity + ",\"Price\":" + p_price + ",\"Product\":\"" + p_product + "\"}");
+	}
+
+	[Fact]
+	public void PivotTableAveragesByCategoryFillsGapsAndFiltersTogether()
+	{
+		Host.Reset();
+		var graph = Graph();
+		var rows = new List<JSONObject> { Row("A", 1, 10, "Hat"), Row("A", 1, 14, "Hat"), Row("B", 2, 8, "Hat"), Row("A", 3, 6, "Potion") };
+		var table = new PivotTable(graph, rows);
+		table.Reset();
+		table.Filter("Product", "Hat", string.Empty);
+		table.Prepare(new[] { "Quantity" }, new[] { "Villager" }, new[] { "Price" });
+		// Series per villager, x per quantity, y the average price; a missing point takes its neighbour's value.
+		Assert.Equal(new[] { "A", "B" }, graph.lineSeries.Select(s => s.GetComponent<WMG_Series>().seriesName));
+		Assert.Equal("(1,12) (2,12)", Points(graph.lineSeries[0].GetComponent<WMG_Series>()));
+		Assert.Equal("(1,8) (2,8)", Points(graph.lineSeries[1].GetComponent<WMG_Series>()));
+		Assert.Equal(new[] { "1", "2" }, graph.groups);
+		Assert.Equal(20, graph.yAxis.AxisMaxValue);
+
+		table.Reset();
+		table.Filter("Product", "Hat", string.Empty);
+		table.Filter("Villager", "A", string.Empty);
+		Assert.Equal(new[] { 0, 1 }, table.filterLineIndex);
+		table.Filter("Effect", "New", string.Empty);
+		Assert.Empty(table.filterLineIndex);
+	}
+
+	[Theory]
+	[InlineData(0, 87, 90, "0,10,20,30,40,50,60,70,80,90")]
+	[InlineData(0, 350, 350, "0,50,100,150,200,250,300,350")]
+	[InlineData(0, 1200, 1200, "0,200,400,600,800,1000,1200")]
+	[InlineData(-8, 20, 20, "-8,-6,-4,-2,0,2,4,6,8,10,12,14,16,18,20")]
+	[InlineData(0, 3, 3, "0,1,2,3")]
+	public void AxisLabelsStepByARoundedTenthOfTheRange(float p_min, float p_max, float p_end, string p_labels)
+	{
+		Host.Reset();
+		var axis = Graph().yAxis;
+		axis.AxisMinValue = p_min;
+		axis.AxisMaxValue = p_max;
+		new PivotTable(axis.GetComponentInParent<WMG_Axis_Graph>(), new List<JSONObject>()).BeautifyXYLabel(axis);
+		Assert.Equal(p_end, axis.AxisMaxValue);
+		Assert.Equal(p_labels, string.Join(",", axis.axisLabels));
+		Assert.Equal(axis.axisLabels.Count, axis.AxisNumTicks);
+	}
+
+	[Fact]
+	public void LinearRegressionFitsTheLeastSquaresLine()
+	{
+		var exact = LinearRegression.GetFormula(new List<Vector2> { new Vector2(0, 1), new Vector2(1, 3), new Vector2(2, 5) });
+		Assert.Equal(1, exact(0), 4);
+		Assert.Equal(21, exact(10), 4);
+		var flyer = LinearRegression.GetFormula(new List<Vector2> { new Vector2(0, 2), new Vector2(1, 12), new Vector2(2, 20), new Vector2(3, 33), new Vector2(4, 41), new Vector2(5, 50) });
+		Assert.Equal(215f / 105, flyer(0), 4);
+		Assert.Equal(1020f / 105, flyer(1) - flyer(0), 4);
+	}
+
+	[Fact]
+	public void DemandRowsOfTheTableAndOfTheVillagers()
+	{
+		Host.Reset();
+		var hat = new GameObject("Hat").AddComponent<MagitechAsset>();
+		hat.name = "Hat"; hat.cost = 3; hat.quality = 2;
+		var segment = new VillageGameModel.Segment { asset = new VillageAsset.Segment { name = "Orc traders", race = "Orc" } };
+		var rows = new AttributeManager().CSVSolve(hat, segment, 2);
+		// Old at the table's price, New raised by the willingness to pay; revenue and profit per row.
+		Assert.Equal(10, rows.Count);
+		Assert.Equal("Old,13,2,26,20|New,15,2,30,24", string.Join("|", rows.Take(2).Select(r => r.GetField("Effect").str + "," + r.GetField("Price").n + ","
+			+ r.GetField("Quantity").n + "," + r.GetField("Revenue").n + "," + r.GetField("Profit").n)));
+		Assert.All(rows, r => Assert.Equal("Orc traders", r.GetField("Villager").str));
+
+		// Villagers' own prices: one row per price, highest first, quantity counting everyone who pays at least that.
+		var group = new AttributeManager.CustomerGroup { name = "G" };
+		foreach (float design in new[] { 2f, 1f, 2f })
+			foreach (var list in new[] { group.speciesAttrList, group.incomeAttrList, group.genderAttrList, group.ageAttrList })
+				list.Add(new AttributeManager.CustomerAttribute { design = design });
+		var solved = new AttributeManager().Solve(hat, group, 1, 0);
+		Assert.Equal("21,2,42|11,3,33", string.Join("|", solved.Select(r => r.GetField("Price").n + "," + r.GetField("Quantity").n + "," + r.GetField("Revenue").n)));
+	}
+
+	[Fact]
+	public void IncomeStatementColumnsAreTheRoundsRevenueLessItsCosts()
+	{
+		var app = Match();
+		var vm = app.model.game.village;
+		string item = G + "content.buttons.products.items.p-hat";
+		Game.Run("click " + item + " village.product_item", "call view.ui.modal.store VillageGameStoreModal.Apply",
+			"drop " + G + "villagers.customer.0.drop village.product " + item, "click " + G + "content.buttons.turn-end village.turn-end");
+		for (int i = 0; i < 30 && vm.game.round == 0; i++)
+			Game.Run("wait 1", "call " + G + "trade VillageAnimVIew.Next");
+		var record = vm.player.records[0];
+		int revenue = vm.game.GetRevenueFromQueue(0, vm.player.guid), cost = record.storage.GetAllProductCost() + record.salary + record.maintenance;
+		Assert.True(revenue > 0);
+		var statement = Open().Single(l => l.StartsWith("IncomeStatement"));
+		Assert.StartsWith("IncomeStatement table: Round 1," + revenue + "," + record.storage.GetAllProductCost() + "," + record.salary + "," + record.maintenance
+			+ "," + cost + "," + (revenue - cost) + ",Round 2,", statement);
+	}
+}
