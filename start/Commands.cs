@@ -75,6 +75,7 @@ namespace Boot
 				Scenes.Resolve(w[1]).GetComponentInChildren<InputField>().text = string.Join(" ", w.Skip(2));
 				break;
 			case "wait":
+				Settle();
 				Host.Run(Float(w[1]), Frame);
 				return;
 			case "show":
@@ -123,27 +124,61 @@ namespace Boot
 				view.notification = p_notification.Split('@')[0];
 		}
 
+		// The value the last call returned: the argument "it" stands for it.
+		static object s_it;
+
 		/// <summary>
-		/// Calls a public method of a component of the object; the arguments are converted to the
-		/// parameter types, a path standing for an object. A returned value is printed.
+		/// Calls a public method of a component of the object, or of an object the component holds
+		/// (Component.field.Method); the arguments are converted to the parameter types, a path standing
+		/// for an object, PATH:Component.field.0 for a value it holds, a callback printing its word. A
+		/// returned value is printed.
 		/// </summary>
 		static void Call(GameObject p_object, string p_member, string[] p_args)
 		{
 			string[] name = p_member.Split('.');
-			Component component = p_object.GetComponents<Component>().First(c => c.GetType().Name == name[0]);
-			MethodInfo method = component.GetType().GetMethods().First(m => m.Name == name[1] && m.GetParameters().Length >= p_args.Length
+			object target = Reach(p_object, name.Take(name.Length - 1).ToArray());
+			MethodInfo method = target.GetType().GetMethods().First(m => m.Name == name[name.Length - 1] && m.GetParameters().Length >= p_args.Length
 				&& m.GetParameters().Skip(p_args.Length).All(p => p.IsOptional));
 			ParameterInfo[] parameters = method.GetParameters();
 			object[] values = parameters.Select((p, i) => i < p_args.Length ? Convert(p_args[i], p.ParameterType) : p.DefaultValue).ToArray();
-			object result = method.Invoke(component, values);
-			if (method.ReturnType != typeof(void))
-				Console.WriteLine(p_member + " = " + result);
+			object result = method.Invoke(target, values);
+			if (method.ReturnType == typeof(void))
+				return;
+			s_it = result;
+			// Lists item by item; objects with no text of their own as their fields.
+			if (result is System.Collections.IEnumerable && !(result is string))
+				result = string.Join("", ((System.Collections.IEnumerable)result).Cast<object>().Select(o => "\n  " + o));
+			else if (result != null && result.GetType().GetMethod("ToString", Type.EmptyTypes).DeclaringType == typeof(object))
+				result = Newtonsoft.Json.JsonConvert.SerializeObject(result);
+			Console.WriteLine(p_member + " = " + result);
+		}
+
+		/// <summary>A component of the object by type name, then its fields, properties or list items.</summary>
+		static object Reach(GameObject p_object, string[] p_steps)
+		{
+			object at = p_object.GetComponents<Component>().First(c => c.GetType().Name == p_steps[0]);
+			foreach (string step in p_steps.Skip(1))
+			{
+				int index;
+				FieldInfo field = at.GetType().GetField(step);
+				if (at is System.Collections.IList && int.TryParse(step, out index))
+					at = ((System.Collections.IList)at)[index];
+				else
+					at = field != null ? field.GetValue(at) : at.GetType().GetProperty(step).GetValue(at);
+			}
+			return at;
 		}
 
 		static object Convert(string p_value, Type p_type)
 		{
 			if (p_type == typeof(string))
 				return p_value;
+			if (p_value == "it" && p_type.IsInstanceOfType(s_it))
+				return s_it;
+			if (p_type == typeof(Action))
+				return (Action)(() => Console.WriteLine(p_value));
+			if (p_value.Contains(":"))
+				return Reach(Scenes.Resolve(p_value.Split(':')[0]), p_value.Split(':')[1].Split('.'));
 			if (p_type.IsEnum)
 				return Enum.Parse(p_type, p_value);
 			if (p_type == typeof(GameObject))
@@ -217,10 +252,21 @@ namespace Boot
 		}
 
 		/// <summary>
+		/// HTTP replies come on the wall clock, the game's clock is simulated: the requests sent so far
+		/// are let finish (their callbacks then run on the next frame), as if the network were instant.
+		/// </summary>
+		static void Settle()
+		{
+			while (BestHTTP.HTTPRequest.Pending > 0)
+				System.Threading.Thread.Sleep(5);
+		}
+
+		/// <summary>
 		/// The end of the input quits the program: the engine sends OnApplicationQuit to every script.
 		/// </summary>
 		public static void Quit()
 		{
+			Settle();
 			foreach (MonoBehaviour behaviour in Scenes.app.GetComponentsInChildren<MonoBehaviour>(true))
 			{
 				MethodInfo quit = behaviour.GetType().GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);

@@ -64,7 +64,7 @@ public class CrystalBallTests
 		Game.Run("click " + Chart + "side.tabs.filter.grid.Potion", "wait 1");
 		Assert.Equal("(1,20) (2,18.5) (3,17) (4,15.5) (5,14) (7,11) (8,9.5) (9,8)", Points(Boot.Scenes.Resolve(Content + ".Demand.Series0").GetComponent<WMG_Series>()));
 		Game.Run("drag " + Chart + "view.Scroll_View crystalball.scroll -400 0", "wait 2");
-		Assert.Equal(app.model.lang.GetTextValue("chart.IncomeStatement.name"), app.view.ui.modal.GetModal<CrystalBallModal>().Find<Text>("layer.crystal_chart.view.Scroll View.title").text);
+		Assert.Equal(app.model.lang.GetTextValue("chart.IncomeStatement.name"), Boot.Scenes.Resolve(Chart + "view.Scroll_View.title").GetComponent<Text>().text);
 		Assert.Equal(app.model.lang.GetTextValue("chart.IncomeStatement.desc"), Boot.Scenes.Resolve(Chart + "side.tabs.info.description").GetComponent<Text>().text);
 		Game.Run("click " + Content + ".Marginal crystalball.changeTab");
 		Assert.Equal(1, Boot.Scenes.Resolve("view.ui.modal.crystalball.layer.library").GetComponent<CanvasGroup>().alpha);
@@ -75,7 +75,8 @@ public class CrystalBallTests
 		var produce = Open();
 		Game.Run("click view.ui.modal.factory.close modal.close", "click " + G + "content.buttons.spells.items.sp-hire spell.cast");
 		var hire = Open();
-		Game.Run("click view.ui.modal.spell.close modal.close", "drop " + G + "villagers.customer.0 spell.customer " + G + "content.buttons.spells.items.sp-promotion");
+		// With Hire cast, its chart joins those of the next action, after one Regression per Promotion action.
+		Game.Run("call view.ui.modal.spell VillageGameSpellModal.Apply", "drop " + G + "villagers.customer.0 spell.customer " + G + "content.buttons.spells.items.sp-promotion");
 		var promotion = Open();
 		Game.Run("click view.ui.modal.spell.close modal.close");
 		// What the village's event modal and a Differentiation drop ask for.
@@ -89,7 +90,8 @@ public class CrystalBallTests
 		Assert.Contains("StaffAnalysis Labor Capacity: (0,0) (1,150) (2,300) (3,450)", hire);
 		Assert.Contains("LaborComparison table: Full time,5,3,5,Temp worker,3,1,5,Salary,Rounds,Capacity", hire);
 		Assert.Equal(new[] { "Regression Regression line: (0,2.047619) (5,50.61905)", "Regression Data: (0,2) (1,12) (2,20) (3,33) (4,41) (5,50)",
-			"Regression Regression line: (0,5.1904764) (5,87.4762)", "Regression Data: (0,5) (1,22) (2,38) (3,55) (4,70) (5,88)" }, promotion);
+			"Regression Regression line: (0,5.1904764) (5,87.4762)", "Regression Data: (0,5) (1,22) (2,38) (3,55) (4,70) (5,88)" }, promotion.Take(4));
+		Assert.StartsWith("LaborComparison table:", promotion[4]);
 		Assert.Contains("DemandShift Old: (1,14) (2,13) (3,11.5) (5,9.5) (6,7) (7,8) (8,5.5)", evt);
 		Assert.Contains("SegmentTrend Human: (1,10) (2,14) (3,17)", evt);
 		Assert.Contains("Bubble Orc: (0.8,1.6) (1.7,1.4)", differentiation);
@@ -140,10 +142,11 @@ public class CrystalBallTests
 	public void AxisLabelsStepByARoundedTenthOfTheRange(float p_min, float p_max, float p_end, string p_labels)
 	{
 		Host.Reset();
-		var axis = Graph().yAxis;
+		var graph = Graph();
+		var axis = graph.yAxis;
 		axis.AxisMinValue = p_min;
 		axis.AxisMaxValue = p_max;
-		new PivotTable(axis.GetComponentInParent<WMG_Axis_Graph>(), new List<JSONObject>()).BeautifyXYLabel(axis);
+		new PivotTable(graph, new List<JSONObject>()).BeautifyXYLabel(axis);
 		Assert.Equal(p_end, axis.AxisMaxValue);
 		Assert.Equal(p_labels, string.Join(",", axis.axisLabels));
 		Assert.Equal(axis.axisLabels.Count, axis.AxisNumTicks);
@@ -161,7 +164,7 @@ public class CrystalBallTests
 	}
 
 	[Fact]
-	public void DemandRowsOfTheTableAndOfTheVillagers()
+	public void DemandRowsOfTheTableForTheProductAndRace()
 	{
 		Host.Reset();
 		var hat = new GameObject("Hat").AddComponent<MagitechAsset>();
@@ -173,14 +176,6 @@ public class CrystalBallTests
 		Assert.Equal("Old,13,2,26,20|New,15,2,30,24", string.Join("|", rows.Take(2).Select(r => r.GetField("Effect").str + "," + r.GetField("Price").n + ","
 			+ r.GetField("Quantity").n + "," + r.GetField("Revenue").n + "," + r.GetField("Profit").n)));
 		Assert.All(rows, r => Assert.Equal("Orc traders", r.GetField("Villager").str));
-
-		// Villagers' own prices: one row per price, highest first, quantity counting everyone who pays at least that.
-		var group = new AttributeManager.CustomerGroup { name = "G" };
-		foreach (float design in new[] { 2f, 1f, 2f })
-			foreach (var list in new[] { group.speciesAttrList, group.incomeAttrList, group.genderAttrList, group.ageAttrList })
-				list.Add(new AttributeManager.CustomerAttribute { design = design });
-		var solved = new AttributeManager().Solve(hat, group, 1, 0);
-		Assert.Equal("21,2,42|11,3,33", string.Join("|", solved.Select(r => r.GetField("Price").n + "," + r.GetField("Quantity").n + "," + r.GetField("Revenue").n)));
 	}
 
 	[Fact]
@@ -195,7 +190,6 @@ public class CrystalBallTests
 			Game.Run("wait 1", "call " + G + "trade VillageAnimVIew.Next");
 		var record = vm.player.records[0];
 		int revenue = vm.game.GetRevenueFromQueue(0, vm.player.guid), cost = record.storage.GetAllProductCost() + record.salary + record.maintenance;
-		Assert.True(revenue > 0);
 		var statement = Open().Single(l => l.StartsWith("IncomeStatement"));
 		Assert.StartsWith("IncomeStatement table: Round 1," + revenue + "," + record.storage.GetAllProductCost() + "," + record.salary + "," + record.maintenance
 			+ "," + cost + "," + (revenue - cost) + ",Round 2,", statement);

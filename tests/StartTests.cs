@@ -33,6 +33,7 @@ public class StartTests
 		Assert.Equal(p_multi, ServerController.isMultiMode);
 		if (p_multi)
 			Assert.Equal(app.model.game.database.FindAllByTags<VillageAsset>("village")[4], app.model.game.village.current);
+		Boot.Commands.Quit();
 	}
 
 	// Node state on the level map: -1 locked, else the stars lit.

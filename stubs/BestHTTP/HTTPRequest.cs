@@ -29,7 +29,8 @@ namespace BestHTTP
 		static readonly HttpClient s_client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 		static int s_pending;
 
-		/// <summary>Requests sent whose outcome has not yet been handed to the frame loop.</summary>
+		/// <summary>Requests sent whose outcome has not yet been handed to the frame loop (the start's
+		/// `wait` lets them finish first).</summary>
 		public static int Pending { get { return s_pending; } }
 
 		readonly Dictionary<string, string> m_headers = new Dictionary<string, string>();
@@ -86,10 +87,10 @@ namespace BestHTTP
 			}
 			Host.Post(() =>
 			{
-				Interlocked.Decrement(ref s_pending);
 				State = state;
 				if (m_callback != null) m_callback(this, response);
 			});
+			Interlocked.Decrement(ref s_pending);
 		}
 
 		HttpMethod Method()

@@ -96,9 +96,11 @@ namespace BestHTTP.SocketIO
 			return this;
 		}
 
+		/// <summary>The game disconnects as it quits (OnApplicationQuit): what it emitted goes out first.</summary>
 		public void Disconnect()
 		{
 			m_outgoing = Run(m_outgoing, () => m_client.DisconnectAsync(), "disconnect");
+			m_outgoing.Wait(TimeSpan.FromSeconds(2));
 		}
 
 		void Listen(string p_event, SocketIOCallback p_callback, bool p_once)

@@ -30,7 +30,7 @@ function parse(p) {
   try { return JSON.parse(p); } catch { return p; }
 }
 
-const randInt = (min, max) => min + Math.floor(Math.random() * (max - min + 1));
+const rate = () => (8 + Math.floor(Math.random() * 9)) / 10; // 0.8 to 1.6 in steps of 0.1
 
 // ---- 1. Game server -------------------------------------------------------------------------
 const MAGIC_TYPES = ['fire', 'classic', 'ice']; // VillageGameModel.OrganizeSegmentAttr
@@ -122,16 +122,17 @@ io.on('connection', (socket) => {
 const records = new Map();
 
 // The keys of AttributeManager.filterDic; each simulation holds <key>:Function/Design/Durability,
-// rated 1 to 10 (GetHedonicPrice prices a product at 5 * quality * mean design).
+// rated 0.8 to 1.6 as in the game's local customer table (GetHedonicPrice prices a product at
+// 5 * quality * mean design).
 const VARIATIONS = ['Human', 'Orc', 'Elf', 'Dwarf', 'Goblin', 'Low', 'Medium', 'High', 'Male', 'Female',
   'Young adult', 'Mature adult', 'Elderly'];
 
 function simulation() {
   const s = {};
   for (const v of VARIATIONS) {
-    s[v + ':Function'] = randInt(1, 10);
-    s[v + ':Design'] = randInt(1, 10);
-    s[v + ':Durability'] = randInt(1, 10);
+    s[v + ':Function'] = rate();
+    s[v + ':Design'] = rate();
+    s[v + ':Durability'] = rate();
   }
   return s;
 }
