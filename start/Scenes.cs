@@ -252,8 +252,9 @@ MagiTech: MagiTech
 				// as the parent whose sibling index names the segment (a blank prefab adds it asked).
 				GameObject segment = Resources.Load<GameObject>("Prefab/Village_Battle/segment_new");
 				segment.GetComponent<CanvasGroup>();
-				// Its villager picture shows the segment's purchase history while pressed.
+				// Its villager picture shows the segment's purchase history (hidden until then) while pressed.
 				segment.transform.Find("icon").gameObject.AddComponent<SegmentView>();
+				segment.transform.Find("detail").gameObject.AddComponent<CanvasGroup>().alpha = 0;
 			}
 			return app;
 		}

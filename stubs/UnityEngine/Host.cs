@@ -117,12 +117,7 @@ namespace UnityEngine
 		public static void PointerUp(GameObject g) { Send<IPointerUpHandler>(g, h => h.OnPointerUp(Event(null))); }
 		public static void PointerExit(GameObject g) { Send<IPointerExitHandler>(g, h => h.OnPointerExit(Event(null))); }
 
-		public static void PointerClick(GameObject g)
-		{
-			Send<IPointerClickHandler>(g, h => h.OnPointerClick(Event(null)));
-			foreach (UI.Button b in g.GetComponents<UI.Button>())
-				if (b.interactable && b.isActiveAndEnabled) b.onClick.Invoke();
-		}
+		public static void PointerClick(GameObject g) { Send<IPointerClickHandler>(g, h => h.OnPointerClick(Event(null))); }
 
 		public static void BeginDrag(GameObject g) { Send<IBeginDragHandler>(g, h => h.OnBeginDrag(Event(g))); }
 		public static void EndDrag(GameObject g) { Send<IEndDragHandler>(g, h => h.OnEndDrag(Event(g))); }
