@@ -4,8 +4,9 @@
 //   drop PATH NOTIFICATION DRAGGED   drag the object at DRAGGED onto PATH (its DropView sends NOTIFICATION@drop)
 //   drag PATH NOTIFICATION DX DY     drag the object at PATH by DX,DY (its DragView sends NOTIFICATION@drag-starts/-end)
 //   call PATH Component.Method [ARGS]  what a scene button would call; an argument naming a path gives that object
+//                                    (Component.field.Method: a method of an object the component holds)
 //   type PATH TEXT                   type TEXT into the input field under PATH
-//   wait SECONDS                     let the game run SECONDS on the simulated clock
+//   wait SECONDS                     let the game run SECONDS on the simulated clock (HTTP requests sent finish first)
 //   show PATH                        print the texts under PATH (and group alphas, sprites, web pages, chart data,
 //                                    images on/off, locked buttons, sounds playing, the language)
 //   mouse X Y [down|up]              move the mouse, press or release its button

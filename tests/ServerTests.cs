@@ -116,10 +116,10 @@ public class ServerTests
 		// Alice quotes and ends second: the sales are resolved here and replayed there.
 		Game.Run(Quote(0));
 		Game.Run(End, "wait 1");
-		bob(new[] { "wait 4", Next, "wait 3", Next, "wait 3" });
+		Until(() => log().Contains("[TheaterTime]"), bob);
+		bob(new[] { "wait 3", Next, "wait 3", Next, "wait 3", "show " + G + "content.player.coin", "show " + G + "content.opponent.coin" });
 		Trade();
 		Assert.Equal(1, Village.game.round);
-		bob(new[] { "show " + G + "content.player.coin", "show " + G + "content.opponent.coin" });
 		Until(() => log().Contains("coin: " + opponent.coins + "\ncoin: " + Village.player.coins + "\n"), bob);
 
 		// Bob quits: his Abort ends Alice's match, won by coins, without stars.
