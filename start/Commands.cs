@@ -203,20 +203,20 @@ namespace Boot
 		{
 			// Read without the lookups that would add a blank component to a placeholder.
 			Component[] components = p_node.GetComponents<Component>();
+			string at = p_path.Length == 0 ? p_node.name : p_path;
 			string text = components.OfType<Text>().Select(t => t.text).Concat(components.OfType<TMPro.TMP_Text>().Select(t => t.text))
 				.Concat(components.OfType<InputField>().Select(t => t.text)).FirstOrDefault();
 			if (!string.IsNullOrEmpty(text))
-				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + ": " + text);
+				Console.WriteLine(at + ": " + text);
 			// What a text does not tell: a group's alpha, an image's sprite, a web view's page.
 			foreach (CanvasGroup group in components.OfType<CanvasGroup>())
-				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + " alpha: " + group.alpha.ToString("0.##", Invariant));
+				Console.WriteLine(at + " alpha: " + group.alpha.ToString("0.##", Invariant));
 			foreach (Image image in components.OfType<Image>().Where(i => i.sprite))
-				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + " sprite: " + image.sprite.name);
+				Console.WriteLine(at + " sprite: " + image.sprite.name);
 			foreach (UniWebView web in components.OfType<UniWebView>())
-				Console.WriteLine((p_path.Length == 0 ? p_node.name : p_path) + " page" + (web.visible ? "" : " (hidden)") + ": " + web.url + " "
+				Console.WriteLine(at + " page" + (web.visible ? "" : " (hidden)") + ": " + web.url + " "
 					+ System.Text.RegularExpressions.Regex.Replace(web.content ?? "", "(<[^>]*>|\\s)+", " ").Trim());
 			// An image shown or hidden (or faded), a button locked, the sounds playing, the language.
-			string at = p_path.Length == 0 ? p_node.name : p_path;
 			foreach (Image image in components.OfType<Image>())
 				Console.WriteLine(at + " image: " + (!image.enabled ? "off" : image.color.a < 1 ? "alpha " + image.color.a.ToString("0.##", Invariant) : "on"));
 			foreach (Selectable button in components.OfType<Selectable>().Where(b => !b.interactable))
@@ -234,7 +234,7 @@ namespace Boot
 			foreach (WMG_Series series in components.OfType<WMG_Series>())
 				Console.WriteLine(at + " series " + series.seriesName + ": " + string.Join(" ", series.pointValues.Select(p => "(" + p.x.ToString(Invariant) + "," + p.y.ToString(Invariant) + ")")));
 			foreach (Transform child in p_node)
-				Show(child, (p_path.Length == 0 ? p_node.name : p_path) + "." + child.name);
+				Show(child, at + "." + child.name);
 		}
 
 		/// <summary>

@@ -23,8 +23,6 @@ namespace Boot
 			var byGuid = new Dictionary<string, MagitechElement>();
 			var fields = new List<KeyValuePair<MagitechElement, JObject>>();
 			Assembly game = typeof(MagitechElement).Assembly;
-			MethodInfo addComponent = typeof(GameObject).GetMethods()
-				.First(m => m.Name == "AddComponent" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0);
 
 			// First pass: one GameObject per asset with its component and tags, so references resolve.
 			foreach (string file in files)
@@ -34,9 +32,8 @@ namespace Boot
 					Type type = game.GetType((string)item["type"], true);
 					var go = new GameObject((string)item["name"]);
 					go.transform.SetParent(p_db.transform);
-					var element = (MagitechElement)addComponent.MakeGenericMethod(type).Invoke(go, null);
+					var element = (MagitechElement)go.AddComponent(type);
 					StringTag tag = go.AddComponent<StringTag>();
-					if (tag.tagList == null) tag.tagList = new List<string>();
 					tag.tagList.AddRange(item["tags"].Select(t => (string)t));
 					element.name = (string)item["name"];
 					element.guid = (string)item["guid"];

@@ -245,9 +245,10 @@ MagiTech: MagiTech
 				Content.Load(database);
 				// The level map's village nodes: a star's fill is off until a record lights it.
 				LevelMapView map = root.GetComponentInChildren<LevelMapView>(true);
-				foreach (VillageAsset village in database.assets.OfType<VillageAsset>().Where(v => map))
-					for (int i = 0; i < 3; i++)
-						map.transform.Find(village.map + "/nodes/" + village.level + "/stars/" + i + "/fill").gameObject.AddComponent<UnityEngine.UI.Image>().enabled = false;
+				if (map)
+					foreach (VillageAsset village in database.assets.OfType<VillageAsset>())
+						for (int i = 0; i < 3; i++)
+							map.transform.Find(village.map + "/nodes/" + village.level + "/stars/" + i + "/fill").gameObject.AddComponent<UnityEngine.UI.Image>().enabled = false;
 				// The segment prefab's root holds a CanvasGroup: spells dropped on a segment find it
 				// as the parent whose sibling index names the segment (a blank prefab adds it asked).
 				GameObject segment = Resources.Load<GameObject>("Prefab/Village_Battle/segment_new");

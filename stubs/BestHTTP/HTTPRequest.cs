@@ -20,7 +20,6 @@ namespace BestHTTP
 
 	public class HTTPResponse
 	{
-		public int StatusCode { get; internal set; }
 		public string DataAsText { get; internal set; }
 	}
 
@@ -71,11 +70,7 @@ namespace BestHTTP
 							message.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
 					using (var reply = await s_client.SendAsync(message, cancel.Token))
 					{
-						response = new HTTPResponse
-						{
-							StatusCode = (int)reply.StatusCode,
-							DataAsText = await reply.Content.ReadAsStringAsync(cancel.Token)
-						};
+						response = new HTTPResponse { DataAsText = await reply.Content.ReadAsStringAsync(cancel.Token) };
 						state = HTTPRequestStates.Finished;
 					}
 				}

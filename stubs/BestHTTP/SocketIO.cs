@@ -26,14 +26,8 @@ namespace BestHTTP.SocketIO
 {
 	public delegate void SocketIOCallback(Socket socket, Packet packet, params object[] args);
 
-	/// <summary>An event as received: its name and the raw socket.io text (["name", ...values]).</summary>
-	public class Packet
-	{
-		public string EventName { get; private set; }
-		public string Payload { get; private set; }
-
-		internal Packet(string p_name, string p_payload) { EventName = p_name; Payload = p_payload; }
-	}
+	/// <summary>An event as received (the game reads only the args).</summary>
+	public class Packet { }
 
 	public class SocketManager
 	{
@@ -73,7 +67,7 @@ namespace BestHTTP.SocketIO
 			m_client = p_client;
 			m_client.OnAny((name, context) =>
 			{
-				var packet = new Packet(name, context.RawText);
+				var packet = new Packet();
 				object[] args = Values(context.RawText);
 				Host.Post(() => Dispatch(name, packet, args));
 				return Task.CompletedTask;

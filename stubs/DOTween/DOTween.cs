@@ -54,7 +54,7 @@ namespace DG.Tweening
 			s_active.Remove(this);
 		}
 
-		public void Kill(bool complete = false)
+		void Kill(bool complete = false)
 		{
 			if (m_killed) return;
 			if (complete && m_target != null) m_set(m_end);

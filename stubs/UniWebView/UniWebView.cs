@@ -19,7 +19,6 @@ public class UniWebViewEdgeInsets
 
 public struct UniWebViewMessage
 {
-	public string rawMessage;
 }
 
 public class UniWebView : MonoBehaviour

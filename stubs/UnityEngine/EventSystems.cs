@@ -14,12 +14,10 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public GameObject pointerDrag { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public InputButton button { get; set; }
 	}
 
 	public interface IEventSystemHandler { }

@@ -35,7 +35,6 @@ namespace UnityEngine
 			set { s_prefsPath = value; PlayerPrefs.s_data = null; }
 		}
 
-		public static event Action onFrame;
 		public static Action<string> sceneBuilder;
 
 		/// <summary>Builds a scene with the sceneBuilder: objects made meanwhile are scene-held, and Awake runs once all are built.</summary>
@@ -82,7 +81,6 @@ namespace UnityEngine
 			foreach (Coroutine c in s_routines.ToArray())
 				if (!c.m_done && c.Ready) Guard(() => c.Step());
 			s_routines.RemoveAll(c => c.m_done);
-			if (onFrame != null) Guard(onFrame);
 			EndFrame();
 			Input.NextFrame(false);
 			if (s_pendingScene != null)
@@ -115,7 +113,6 @@ namespace UnityEngine
 
 		public static void PointerDown(GameObject g) { Send<IPointerDownHandler>(g, h => h.OnPointerDown(Event(null))); }
 		public static void PointerUp(GameObject g) { Send<IPointerUpHandler>(g, h => h.OnPointerUp(Event(null))); }
-		public static void PointerExit(GameObject g) { Send<IPointerExitHandler>(g, h => h.OnPointerExit(Event(null))); }
 
 		public static void PointerClick(GameObject g) { Send<IPointerClickHandler>(g, h => h.OnPointerClick(Event(null))); }
 

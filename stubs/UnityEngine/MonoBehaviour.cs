@@ -38,8 +38,8 @@ namespace UnityEngine
 		internal Coroutine m_waitFor;
 		internal int m_frame;
 
-		/// <summary>Runs the routine until it yields; false once it has ended.</summary>
-		internal bool Step()
+		/// <summary>Runs the routine until it yields or ends (then m_done).</summary>
+		internal void Step()
 		{
 			m_frame = Host.frame;
 			m_waitFor = null;
@@ -56,10 +56,9 @@ namespace UnityEngine
 				if (y is IEnumerator) { m_stack.Push((IEnumerator)y); continue; }
 				if (y is WaitForSeconds) m_wakeAt = Host.s_time + ((WaitForSeconds)y).m_seconds - 1e-5;
 				else if (y is Coroutine) m_waitFor = (Coroutine)y;
-				return true;
+				return;
 			}
 			m_done = true;
-			return false;
 		}
 
 		internal bool Ready

@@ -20,8 +20,6 @@ namespace UnityEngine
 			return o;
 		}
 
-		public int GetInstanceID() { return m_id; }
-
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || o == null && m_destroyed; }
 		public override int GetHashCode() { return m_id; }

@@ -132,7 +132,6 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { Data.Remove(key); Save(); }
 		public static void DeleteAll() { Data.Clear(); Save(); }
 
 		public static void Save()

@@ -11,13 +11,11 @@
 //        http_proxy=http://127.0.0.1:8080
 //    A proxy gets requests with an absolute URI (`GET http://api.magitech.example/v1/level/1
 //    HTTP/1.1`); this server routes on the URL's path whatever the host, and answers plain requests
-//    (`GET /v1/level/1`) the same way. .NET sends localhost through http_proxy too (unless
-//    no_proxy=localhost,127.0.0.1 is set), so requests and CONNECT tunnels (WebSocket) meant for
-//    localhost:3000 are passed on to the game server.
+//    (`GET /v1/level/1`) the same way. The socket.io client goes to port 3000 directly, not
+//    through the proxy (stubs/BestHTTP/SocketIO.cs).
 //
 // Start: npm install && npm start (in this folder).
 const http = require('node:http');
-const net = require('node:net');
 const { Server } = require('socket.io');
 
 const HOST = '127.0.0.1';
@@ -60,6 +58,7 @@ function drawVillagers(villagers) {
 
 const player = (info) => ({ _id: info.id, name: info.name, hero: info.hero });
 const segmentsKey = (info) => Object.keys(info.villagers || {}).join('|');
+const otherSide = (room, socket) => (room.a === socket ? room.b : room.a);
 
 function closeRoom(socket) {
   const room = rooms.get(socket.id);
@@ -97,7 +96,7 @@ io.on('connection', (socket) => {
     socket.on(event, (...args) => {
       const room = rooms.get(socket.id);
       if (!room) return;
-      const to = room.a === socket ? room.b : room.a;
+      const to = otherSide(room, socket);
       if (args.length) to.emit(relayed, parse(args[0]));
       else to.emit(relayed);
       if (event === 'Abort') closeRoom(socket); // the match is over: later events go nowhere
@@ -111,7 +110,7 @@ io.on('connection', (socket) => {
     leaveQueue(socket);
     const room = rooms.get(socket.id);
     if (!room) return;
-    (room.a === socket ? room.b : room.a).emit('OnAbort');
+    otherSide(room, socket).emit('OnAbort');
     closeRoom(socket);
   });
 });
@@ -148,17 +147,8 @@ function storeRecord(id, rec) {
   return rec;
 }
 
-// Requests for the game server that came here through the proxy setting.
-const forGame = (host) => /^(localhost|127\.0\.0\.1):3000$/.test(host);
-
-const api = http.createServer((req, res) => {
+http.createServer((req, res) => {
   const url = new URL(req.url, 'http://stand-in');
-  if (forGame(url.host)) {
-    const up = http.request({ host: HOST, port: GAME_PORT, path: url.pathname + url.search,
-      method: req.method, headers: req.headers }, (r) => { res.writeHead(r.statusCode, r.headers); r.pipe(res); });
-    up.on('error', () => res.destroy());
-    return req.pipe(up);
-  }
   // Absolute URI (proxy-style request) or plain path: only the path counts.
   const path = url.pathname.replace(/\/+$/, '');
   let body = '';
@@ -186,16 +176,5 @@ const api = http.createServer((req, res) => {
     send(res, 404, { error: 'not found' });
   });
 }).listen(API_PORT, HOST);
-
-api.on('connect', (req, client, head) => {
-  if (!forGame(req.url)) return client.end('HTTP/1.1 502 Bad Gateway\r\n\r\n');
-  const up = net.connect(GAME_PORT, HOST, () => {
-    client.write('HTTP/1.1 200 Connection Established\r\n\r\n');
-    up.write(head);
-    up.pipe(client).pipe(up);
-  });
-  up.on('error', () => client.destroy());
-  client.on('error', () => up.destroy());
-});
 
 console.log(`game server (socket.io) on ${HOST}:${GAME_PORT}, HTTP API on ${HOST}:${API_PORT}`);

@@ -10,9 +10,6 @@ namespace thelab.mvc
 		/// <summary>Log calls with a verbose level above this are dropped.</summary>
 		public int verbose;
 
-		/// <summary>The arguments of the last SceneLoad, kept for the next scene.</summary>
-		public static string[] args = new string[0];
-
 		/// <summary>Announces the scene to the controllers once it is built.</summary>
 		protected virtual void Start()
 		{
@@ -26,10 +23,9 @@ namespace thelab.mvc
 				if (c) c.OnNotification(p_event, p_target, p_data);
 		}
 
-		/// <summary>Loads the scene p_name (single mode) at the end of the frame; p_args stay in BaseApplication.args.</summary>
+		/// <summary>Loads the scene p_name (single mode) at the end of the frame; no scene reads p_args.</summary>
 		public void SceneLoad(string p_name, params string[] p_args)
 		{
-			args = p_args ?? new string[0];
 			SceneManager.LoadScene(p_name);
 		}
 	}
