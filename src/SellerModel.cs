@@ -203,11 +203,12 @@ public class SellerModel : thelab.mvc.Model<MagiTech>
     
     public virtual void StartTurn()
     {
+        if (records.Count == 0)
+            machine = app.model.game.village.current.machine;
         records.Add(new PastRecord(fixedResources, machine));
         occupiedCapacity = 0;
         busyMachine = 0;
         mana = records.Count;
-        machine = app.model.game.village.current.machine;
         isReady = false;
         storage.SetProductStatus(Storage.Product.Status.Idle);
         storage.productOrderQueue.Clear();
@@ -216,6 +217,8 @@ public class SellerModel : thelab.mvc.Model<MagiTech>
     public virtual void EndTurn()
     {
         coins -= salary + maintenance;
+        // The round's record keeps the workers it charged; the seller goes on with a copy.
+        fixedResources = new FixedResources { fixedWorker = fixedResources.fixedWorker, flexibleWokers = new List<FixedResources.Worker>(fixedResources.flexibleWokers) };
         SpellPerishHandler();
         fixedResources.WorkerPerishHandler();
         storage.PerishHanlder();

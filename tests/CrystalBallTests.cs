@@ -59,7 +59,7 @@ public class CrystalBallTests
 		Assert.Contains("Marginal Human townsfolk MR: (3,10) (5,7) (6,4) (7,2) (8,-8)", main);
 		Assert.Contains("Marginal MC: (0,3) (10,3)", main);
 		Assert.Contains("DemandTrend 1: (1,14) (2,10)", main);
-		Assert.Contains("IncomeStatement table: Round 1,0,0,15,0,15,-15,Revenue,Direct Mateirals,Direct Labour,Overhead,Total Cost,Profit Margin", main);
+		Assert.Contains("IncomeStatement table: Round 1,0,0,15,10,25,-25,Revenue,Direct Mateirals,Direct Labour,Overhead,Total Cost,Profit Margin", main);
 		// The product filter, the title and description of the centred chart, the library page.
 		Game.Run("click " + Chart + "side.tabs.filter.grid.Potion", "wait 1");
 		Assert.Equal("(1,20) (2,18.5) (3,17) (4,15.5) (5,14) (7,11) (8,9.5) (9,8)", Points(Boot.Scenes.Resolve(Content + ".Demand.Series0").GetComponent<WMG_Series>()));

@@ -235,6 +235,25 @@ public class MatchTests
 		Assert.False(village.firstPlay);
 	}
 
+	/// <summary>Crossroads (300 coins, 3 workers at 5, 1 machine at 10): each round's record holds what its end charged.</summary>
+	[Fact]
+	public void RoundRecordsKeepTheMachinesBoughtAndTheSalaryCharged()
+	{
+		Match(5, "{\"village1\":{\"star\":1},\"village2\":{\"star\":1},\"village3\":{\"star\":1},\"village4\":{\"star\":1}}");
+		const string Recruit = "call view.ui.modal.factory.container.frame.recruitment RecruitmentFrame.";
+		Func<string, string[]> buy = tab => new[] { "click " + G + "factory modal.factory", "wait 1", "call view.ui.modal.factory FactoryModal.ChangeTab recruitment", Recruit + "SetTab " + tab,
+			Recruit + "OnWorkerBClick view.ui.modal.factory.container.frame.recruitment.panel.buttons.plus", Recruit + "OnWorkerBClick view.ui.modal.factory.container.frame.recruitment.panel.buttons.confirm", "click view.ui.modal.factory.close modal.close" };
+		PlayerModel player = Village.player;
+		Game.Run(buy("machine"));
+		EndTurn(true);
+		// The machine bought in round 1 stays, and both were charged with the three workers.
+		Assert.Equal(new[] { 2, 300 - 100 - 15 - 20 }, new[] { player.machine, player.coins });
+		// A worker hired in round 2 leaves round 1's salary as it was charged.
+		Game.Run(buy("worker"));
+		Assert.Equal(new[] { 15, 20, 20, 20 }, player.records.SelectMany(r => new[] { r.salary, r.maintenance }));
+		Assert.Equal(75, player.totalCost);
+	}
+
 	[Fact]
 	public void RoundEndRefulfilsChargesAndPerishesThenTheEventRaisesWillingness()
 	{

@@ -7,7 +7,8 @@ namespace village.utility{
         public FixedResources fixedResources = new FixedResources();
 
         /// <summary>
-        /// Holds the given FixedResources by reference, so later changes to it show in this record.
+        /// Holds the given FixedResources by reference, so the round's hires show in this record
+        /// until SellerModel.EndTurn charges them and goes on with a copy.
         /// </summary>
         public PastRecord(FixedResources fixR, int p_machine){
             fixedResources = fixR;
