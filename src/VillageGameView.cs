@@ -249,8 +249,6 @@ public class VillageGameView : VillageViewTemplate
 	public void HandleButtonsAppearance(string p_group, bool p_flag)
 	{
 		CanvasGroup g = Find<CanvasGroup>("content.buttons." + p_group);
-		if (!g)
-			return;
 		UIUtility.Fade(g, p_flag ? 1 : 0, 0.2f);
 		g.interactable = p_flag;
 		g.blocksRaycasts = p_flag;
@@ -320,8 +318,6 @@ public class VillageGameView : VillageViewTemplate
 				break;
 			case "product":
 				Transform quotes = segment.Find("player_list");
-				if (!quotes)
-					break;
 				foreach (Transform quote in quotes)
 				{
 					SetHighLight(quote, p_flag);
@@ -333,12 +329,7 @@ public class VillageGameView : VillageViewTemplate
 
 	void SetHighLight(Transform p_zone, bool p_flag)
 	{
-		Transform glow = p_zone.Find("highlight");
-		if (!glow)
-			return;
-		Image image = glow.GetComponent<Image>();
-		if (image)
-			image.enabled = p_flag;
+		p_zone.Find("highlight").GetComponent<Image>().enabled = p_flag;
 	}
 
 	GameObject CreateButton(Transform p_parent, string p_name, Sprite p_icon, bool p_interactable, params string[] p_tags)

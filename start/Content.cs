@@ -1,3 +1,6 @@
+// The start's game content: the engine would load the assets from the scene's database, which is not
+// in the project. Fills the game database with them from Resources/Content/<file>.json, each an array
+// of assets {"type", "name", "guid", "tags", ...public fields}.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,10 +12,6 @@ using UnityEngine;
 
 namespace Boot
 {
-	/// <summary>
-	/// Fills the game database with the content that the scene held: Resources/Content/<file>.json,
-	/// each an array of assets {"type", "name", "guid", "tags", ...public fields}.
-	/// </summary>
 	public static class Content
 	{
 		static readonly string[] files = { "spells", "products", "charts", "heroes", "opponents", "villages" };

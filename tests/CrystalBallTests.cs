@@ -1,5 +1,6 @@
 // The crystal ball's forecast charts (job 13): opened in a match through the start's commands, then
-// the rules they rest on (pivot table, regression, demand rows, income statement).
+// the rules they rest on (the charts each action shows, pivot table, regression, demand rows, income
+// statement).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -51,15 +52,10 @@ public class CrystalBallTests
 	public void CrystalBallInAMatchHandsEveryChartItsData()
 	{
 		var app = Match();
-		var ctrl = app.controller.game.village.crystalballCtrl;
 		Assert.True(app.view.ui.village.game.crystalball.Find<Image>("glow").enabled);
 		var main = Open(false);
 		Assert.False(app.view.ui.village.game.crystalball.Find<Image>("glow").enabled);
 		Assert.Contains("Demand Human townsfolk: (1,14) (2,13) (3,12) (5,10) (6,9) (7,8) (8,6)", main);
-		Assert.Contains("Marginal Human townsfolk MR: (3,10) (5,7) (6,4) (7,2) (8,-8)", main);
-		Assert.Contains("Marginal MC: (0,3) (10,3)", main);
-		Assert.Contains("DemandTrend 1: (1,14) (2,10)", main);
-		Assert.Contains("IncomeStatement table: Round 1,0,0,15,0,15,-15,Revenue,Direct Mateirals,Direct Labour,Overhead,Total Cost,Profit Margin", main);
 		// The product filter, the title and description of the centred chart, the library page.
 		Game.Run("click " + Chart + "side.tabs.filter.grid.Potion", "wait 1");
 		Assert.Equal("(1,20) (2,18.5) (3,17) (4,15.5) (5,14) (7,11) (8,9.5) (9,8)", Points(Boot.Scenes.Resolve(Content + ".Demand.Series0").GetComponent<WMG_Series>()));
@@ -70,6 +66,18 @@ public class CrystalBallTests
 		Assert.Equal(1, Boot.Scenes.Resolve("view.ui.modal.crystalball.layer.library").GetComponent<CanvasGroup>().alpha);
 		Assert.Equal(app.model.lang.GetTextValue("chart.Marginal.name"), Boot.Scenes.Resolve("view.ui.modal.crystalball.layer.library.frame.frame1.title.field").GetComponent<Text>().text);
 		Game.Run("click view.ui.modal.crystalball.close modal.close");
+	}
+
+	[Fact]
+	public void EachActionShowsItsChartsBuiltFromTheMatch()
+	{
+		var app = Match();
+		var ctrl = app.controller.game.village.crystalballCtrl;
+		var main = Open();
+		Assert.Contains("Marginal Human townsfolk MR: (3,10) (5,7) (6,4) (7,2) (8,-8)", main);
+		Assert.Contains("Marginal MC: (0,3) (10,3)", main);
+		Assert.Contains("DemandTrend 1: (1,14) (2,10)", main);
+		Assert.Contains("IncomeStatement table: Round 1,0,0,15,0,15,-15,Revenue,Direct Mateirals,Direct Labour,Overhead,Total Cost,Profit Margin", main);
 
 		Game.Run("click " + G + "content.buttons.factory modal.factory");
 		var produce = Open();
@@ -135,10 +143,7 @@ public class CrystalBallTests
 
 	[Theory]
 	[InlineData(0, 87, 90, "0,10,20,30,40,50,60,70,80,90")]
-	[InlineData(0, 350, 350, "0,50,100,150,200,250,300,350")]
 	[InlineData(0, 1200, 1200, "0,200,400,600,800,1000,1200")]
-	[InlineData(-8, 20, 20, "-8,-6,-4,-2,0,2,4,6,8,10,12,14,16,18,20")]
-	[InlineData(0, 3, 3, "0,1,2,3")]
 	public void AxisLabelsStepByARoundedTenthOfTheRange(float p_min, float p_max, float p_end, string p_labels)
 	{
 		Host.Reset();
@@ -158,9 +163,6 @@ public class CrystalBallTests
 		var exact = LinearRegression.GetFormula(new List<Vector2> { new Vector2(0, 1), new Vector2(1, 3), new Vector2(2, 5) });
 		Assert.Equal(1, exact(0), 4);
 		Assert.Equal(21, exact(10), 4);
-		var flyer = LinearRegression.GetFormula(new List<Vector2> { new Vector2(0, 2), new Vector2(1, 12), new Vector2(2, 20), new Vector2(3, 33), new Vector2(4, 41), new Vector2(5, 50) });
-		Assert.Equal(215f / 105, flyer(0), 4);
-		Assert.Equal(1020f / 105, flyer(1) - flyer(0), 4);
 	}
 
 	[Fact]

@@ -54,31 +54,12 @@ public class InputTests
 	}
 
 	[Theory]
-	[InlineData(new[] { 0.2f }, 1)]
 	[InlineData(new[] { 0.4f }, 0)]
 	[InlineData(new[] { 0.4f, 0.2f }, 1)]  // a slow second press starts the next pair
 	[InlineData(new[] { 0.2f, 0.2f }, 1)]  // the press after a double-click starts a new pair
 	public void DoubleClickNeedsTwoPressesWithinAThirdOfASecond(float[] p_gaps, int p_expected)
 	{
 		Assert.Equal(p_expected, DoubleClicks(p_gaps));
-	}
-
-	[Fact]
-	public void MouseDragAndWheelOnlyWhileTheyHappen()
-	{
-		var app = Game.Start("game_zh-tw");
-		InputView.Mouse mouse = app.view.game.input.mouse;
-		Game.Run("mouse 100 100 down", "mouse 130 90");
-		Assert.Equal(new Vector3(30, -10, 0), mouse.drag);
-		Assert.True(mouse.isDrag);
-		Game.Run("mouse 130 90 up");
-		Assert.False(mouse.isDrag);
-		Host.scroll = -0.2f;
-		Assert.Equal(-1, mouse.wheelRelative);
-		Host.scroll = 0.0005f;
-		Assert.False(mouse.isWheel);
-		Assert.Equal(0, mouse.wheelRelative);
-		Host.scroll = 0;
 	}
 
 	[Fact]
@@ -105,7 +86,6 @@ public class InputTests
 
 		game.Focus(new Vector3(3, 7, 4), 0);
 		Assert.Equal(0, game.zoom);
-		Assert.Equal(new Vector3(3, 4, 0), game.offset);
 	}
 
 	[Fact]

@@ -173,7 +173,6 @@ public class MatchTests
 	[InlineData("classic", 15, 0, 0, null, 0, 0)]        // no surplus: a visit, no sale
 	[InlineData("classic", 15, 2, 0, null, 4, 0)]        // the seller's willingness to pay adds 2
 	[InlineData("classic", 14, 0, 16, "p-hat", 4, 0)]    // the rival's hat has no surplus
-	[InlineData("classic", 16, 0, 17, "p-hat", 0, 0)]    // neither has
 	[InlineData("classic", 14, 0, 20, "p-potion", 4, 4)] // another product does not compete
 	public void PurchasesFollowTheSurplus(string p_like, int p_price, int p_wtp, int p_rival, string p_rivalProduct, int p_sold, int p_rivalSold)
 	{

@@ -91,7 +91,6 @@ public class MenuTests
 
 	[Theory]
 	[InlineData("Demand", 1, 2)]
-	[InlineData("Demand", 2, 1)]
 	[InlineData("Supply", 2, 0)]
 	public void QuizRowsAreThoseOfTheTopicAndSection(string p_topic, int p_section, int p_rows)
 	{

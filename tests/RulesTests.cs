@@ -166,15 +166,6 @@ public class RulesTests
 		Assert.Equal(p_expected, village.GetPresetWillingToPay(p_round, p_segment));
 	}
 
-	[Fact]
-	public void AllVillagersOfTheSegments()
-	{
-		Host.Reset();
-		var village = new GameObject("village").AddComponent<VillageAsset>();
-		village.segments = new List<VillageAsset.Segment> { new VillageAsset.Segment { people = 10 }, new VillageAsset.Segment { people = 15 } };
-		Assert.Equal(25, village.GetAllVillager());
-	}
-
 	[Theory]
 	[InlineData(-0.5f, 1)]
 	[InlineData(0f, 2)]

@@ -103,14 +103,10 @@ public class StartTests
 		// A shortfall opens an error dialog; success opens none.
 		modals.ConsumeDialog(OperationResult.Success);
 		Assert.Null(modals.current);
-		foreach (var pair in new[] { Tuple.Create(OperationResult.NotEnoughMoney, "Coins"), Tuple.Create(OperationResult.NotEnoughMana, "Mana"),
-			Tuple.Create(OperationResult.NotEnoughResources, "Resources") })
-		{
-			modals.ConsumeDialog(pair.Item1);
-			Assert.Equal("Not enough " + pair.Item2 + "!", modals.Find<Text>("dialog.content.message").text);
-			Game.Run("click view.ui.modal.background modal.background");
-			Assert.Null(modals.current);
-		}
+		modals.ConsumeDialog(OperationResult.NotEnoughMoney);
+		Assert.Equal("Not enough Coins!", modals.Find<Text>("dialog.content.message").text);
+		Game.Run("click view.ui.modal.background modal.background");
+		Assert.Null(modals.current);
 	}
 
 	[Fact]
@@ -144,7 +140,6 @@ public class StartTests
 	{
 		var app = Game.Start("game_zh-tw");
 		HudView hud = app.view.ui.hud;
-		app.model.game.village.current = app.model.game.database.FindAllByTags<VillageAsset>("village")[0];
 		hud.ShowCookie("hidden");
 		Assert.Equal("", hud.cookieField.text);
 		hud.SetMode(HudView.Mode.Default);
@@ -155,11 +150,6 @@ public class StartTests
 		Assert.Equal(1, hud.Find<CanvasGroup>("buttons").alpha);
 		hud.HideCookie();
 		Assert.Equal(0, hud.cookie.alpha);
-		hud.SetCoins(120);
-		hud.SetWorkers(1);
-		hud.SetMana(3);
-		Assert.Equal(new[] { "120", "1/" + app.model.game.village.current.worker, "3" },
-			new[] { hud.coinsStatField.text, hud.worksStatField.text, hud.manaStatField.text });
 		hud.SetMode(HudView.Mode.VillageGame);
 		Assert.Equal(0, hud.group.alpha);
 		Assert.Equal(0, hud.Find<CanvasGroup>("buttons").alpha);

@@ -44,12 +44,7 @@ namespace Utility
 		{
 			foreach (Transform child in group)
 			{
-				Transform background = child.Find("background");
-				if (!background)
-					continue;
-				Image image = background.GetComponent<Image>();
-				if (image)
-					image.enabled = child == target.transform;
+				child.Find("background").GetComponent<Image>().enabled = child == target.transform;
 			}
 		}
 

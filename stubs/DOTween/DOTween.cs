@@ -54,27 +54,24 @@ namespace DG.Tweening
 			s_active.Remove(this);
 		}
 
-		void Kill(bool complete = false)
+		void Kill()
 		{
 			if (m_killed) return;
-			if (complete && m_target != null) m_set(m_end);
 			Complete();
 		}
 
-		internal static int KillAll(Component p_target, bool complete)
+		internal static void KillAll(Component p_target)
 		{
-			var mine = s_active.FindAll(t => ReferenceEquals(t.m_target, p_target));
-			foreach (var t in mine) t.Kill(complete);
-			return mine.Count;
+			foreach (var t in s_active.FindAll(t => ReferenceEquals(t.m_target, p_target))) t.Kill();
 		}
 	}
 
 	public static class ShortcutExtensions
 	{
-		/// <summary>Stops every running tween of the target (completing it first if asked).</summary>
-		public static int DOKill(this Component target, bool complete = false)
+		/// <summary>Stops every running tween of the target.</summary>
+		public static void DOKill(this Component target)
 		{
-			return Tweener.KillAll(target, complete);
+			Tweener.KillAll(target);
 		}
 	}
 

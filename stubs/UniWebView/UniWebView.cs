@@ -26,10 +26,9 @@ public class UniWebView : MonoBehaviour
 	const string AssetPrefix = "file:///android_asset/";
 
 	public delegate void LoadCompleteDelegate(UniWebView webView, bool success, string errorMessage);
-	public delegate void ReceivedMessageDelegate(UniWebView webView, UniWebViewMessage message);
 
 	public event LoadCompleteDelegate OnLoadComplete;
-	public event ReceivedMessageDelegate OnReceivedMessage;
+	public event Action<UniWebView, UniWebViewMessage> OnReceivedMessage;
 
 	public string url { get; set; }
 	public UniWebViewEdgeInsets insets { get; set; }

@@ -109,9 +109,7 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		/// <summary>Stand-in only: the last trigger set.</summary>
-		public string trigger;
-		public void SetTrigger(string name) { trigger = name; }
+		public void SetTrigger(string name) { }
 	}
 
 	public class CanvasGroup : Behaviour
@@ -122,9 +120,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		/// <summary>Stand-in only: how many times it was played.</summary>
-		public int plays;
-		public void Play() { plays++; }
+		public void Play() { }
 	}
 
 	public class Sprite : Object { }

@@ -10,7 +10,6 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		static string s_resourcesRoot;
 		static string s_prefsPath;
 		static readonly List<GameObject> s_objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
@@ -25,8 +24,7 @@ namespace UnityEngine
 
 		public static string ResourcesRoot
 		{
-			get { return s_resourcesRoot ?? Environment.GetEnvironmentVariable("MAGITECH_RESOURCES") ?? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"); }
-			set { s_resourcesRoot = value; Resources.s_loaded.Clear(); }
+			get { return System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"); }
 		}
 
 		public static string PrefsPath

@@ -34,13 +34,12 @@ namespace UnityEngine
 		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
 	}
 
-	/// <summary>Rotation kept as Euler angles (the code only makes rotations and passes them on).</summary>
+	/// <summary>A rotation: the code only makes rotations and passes them on, so none is kept.</summary>
 	[Serializable]
 	public struct Quaternion
 	{
-		public Vector3 eulerAngles;
 		public static Quaternion identity { get { return new Quaternion(); } }
-		public static Quaternion Euler(float x, float y, float z) { return new Quaternion { eulerAngles = new Vector3(x, y, z) }; }
+		public static Quaternion Euler(float x, float y, float z) { return new Quaternion(); }
 	}
 
 	[Serializable]

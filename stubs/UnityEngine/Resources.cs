@@ -21,7 +21,7 @@ namespace UnityEngine
 		static readonly string[] s_textExtensions = { ".csv", ".txt", ".json", ".html" };
 		internal static readonly Dictionary<string, object> s_loaded = new Dictionary<string, object>();
 
-		/// <summary>The same asset for the same path (until Host.Reset or a new ResourcesRoot).</summary>
+		/// <summary>The same asset for the same path (until Host.Reset).</summary>
 		static T Cached<T>(string key, Func<T> load) where T : class
 		{
 			object o;

@@ -84,11 +84,11 @@ namespace UnityEngine.UI
 	public class ScrollRect : MonoBehaviour, EventSystems.IDragHandler
 	{
 		public RectTransform content;
-		public bool horizontal = true, vertical = true;
+		public bool vertical = true;
 
 		public void OnDrag(EventSystems.PointerEventData eventData)
 		{
-			content.anchoredPosition += new Vector2(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0);
+			content.anchoredPosition += new Vector2(eventData.delta.x, vertical ? eventData.delta.y : 0);
 		}
 	}
 }
