@@ -28,12 +28,13 @@ public class DialogModal : Modal
 	}
 
 	/// <summary>
-	/// Callback and options are replaced on every call, so only the latest Set's callback fires.
+	/// Callback, options and result are replaced on every call, so only the latest Set's callback fires.
 	/// </summary>
 	public void Set(string p_title, string p_message, Action<string> p_callback, params string[] p_options)
 	{
 		(dialog_s).gameObject.SetActive(true);
 		OnClose = p_callback;
+		result = string.Empty;
 		
 		Find<Text>("content.title").text = p_title;
 		Find<Text>("content.message").text = p_message;

@@ -64,9 +64,8 @@ public class GameController : Controller< MagiTech >
 					app.model.game.tutorial.Load();
 					app.view.ui.village.levelMap.Show(0f);
 					app.view.ui.village.levelMap.DisplayLevelMap();
+					app.view.ui.tutorial.Set(TutorialStep.Page.LevelInfo);
 				}
-
-				app.view.ui.tutorial.Set(TutorialStep.Page.LevelInfo);
 			}
 			break;
 		case "modal.close":

@@ -168,14 +168,12 @@ public class TradeBoothView : View<MagiTech>
         {
             product.FindChild("icon/quantity").GetComponent<TextMeshProUGUI>().color = Color.white;
         }
-        // Counting takes 0.05 seconds per unit, so 20 items count up over 1 second.
-        float quantityIncreaseTime = (float)customerBought * 0.05f;
+        // Counting takes 0.05 seconds per unit, a step of 2 every 0.1 s, so 20 items count up over 1 second.
+        float increaseStep = 0.1f / 0.05f;
         if (customerBought != 0)
-            PlayCoinAnimation(customerBought, 0, quantityIncreaseTime, Find<TextMeshProUGUI>("customer.quantity.field"), "x");
-        // This works out to revenue * 0.05 seconds; for example, 40 revenue animates for 2
-        // seconds.
-        float revenueIncreaseTime = ((float)(seller.coins + revenue) - seller.coins) * 0.05f;
-        PlayCoinAnimation(seller.coins + revenue, seller.coins, revenueIncreaseTime, revenueTagField, string.Empty);
+            PlayCoinAnimation(customerBought, 0, increaseStep, Find<TextMeshProUGUI>("customer.quantity.field"), "x");
+        // Coins count the same way; for example, 40 revenue animates for 2 seconds.
+        PlayCoinAnimation(seller.coins + revenue, seller.coins, increaseStep, revenueTagField, string.Empty);
         // Coins are committed after the animation starts, so calling this twice adds the revenue
         // twice.
         this.seller.coins += revenue;

@@ -259,10 +259,14 @@ public class VillageGameView : VillageViewTemplate
 	/// <summary>
 	/// One button per stored product and magic type, named by the asset GUID and tagged
 	/// [guid, magic type]: a click prices it ("village.product_item"), a drag quotes it on a
-	/// segment. Quoted products have left the store.
+	/// segment. Quoted products have left the store; a product button disabled once priced stays so.
 	/// </summary>
 	public void SetProductIcon(Transform p_parent, PlayerModel p_player, bool p_interactable)
 	{
+		List<string> priced = new List<string>();
+		foreach (Transform old in p_parent)
+			if (!old.GetComponent<ButtonView>().enabled && old.GetComponent<Button>().interactable)
+				priced.Add(old.name + old.GetComponent<StringTag>().tagList[1]);
 		UtilityGroup.ClearChildObject(p_parent);
 		Storage storage = p_player.storage;
 		foreach (Storage.Product product in storage.GetUniqueProducts(storage.inventory))
@@ -271,7 +275,7 @@ public class VillageGameView : VillageViewTemplate
 				continue;
 			MagitechAsset asset = product.asset;
 			GameObject item = CreateButton(p_parent, asset.guid, asset.GetIcon(product.magicType), p_interactable, asset.guid, product.magicType);
-			AddNotification<ButtonView>(item, "village.product_item", p_interactable);
+			AddNotification<ButtonView>(item, "village.product_item", p_interactable && !priced.Contains(asset.guid + product.magicType));
 			AddNotification<DragView>(item, "village.product", p_interactable);
 			AddField(item, "quantity", "x" + storage.GetStoredCount(asset.guid, product.magicType));
 			int price;

@@ -111,6 +111,10 @@ public class MatchTests
 		// The trade waits for Next on each segment; the round ends after the last.
 		Game.Run("click " + G + "content.buttons.turn-end village.turn-end", "wait 8");
 		Assert.Equal(VillageGameState.TheaterTime, State);
+		// At that segment's visit the player's booth has counted up to the five sold and the new coins.
+		while (app.view.ui.village.game.tradeAnim.villager_index != free)
+			Game.Run("call " + G + "trade VillageAnimVIew.Next", "wait 5");
+		Assert.Equal(new[] { "x5", "145" }, new[] { Text(G + "trade.player.customer.quantity.field"), Text(G + "trade.player.revenue.field") });
 		EndTurn();
 		Assert.Equal(new object[] { 1, VillageGameState.GameUpdate }, new object[] { Village.game.round, State });
 		// Eight buyers, five in stock: five sold at 9, less the salary of two workers.

@@ -235,6 +235,9 @@ public class ServerTests
 		// A hat (quality 2) at 5 * 2 * mean design: 10, 20, 20, 30; equal prices make one row.
 		var rows = Customers.Solve(HatAsset, group, 0, 0);
 		Assert.Equal(new[] { "30 1 30", "20 3 60", "10 4 40" }, rows.Select(r => r["Price"].n + " " + r["Quantity"].n + " " + r["Revenue"].n));
+		// The willingness to pay is added before equal prices make one row.
+		rows = Customers.Solve(HatAsset, group, 10, 0);
+		Assert.Equal(new[] { "40 1 40", "30 3 90", "20 4 80" }, rows.Select(r => r["Price"].n + " " + r["Quantity"].n + " " + r["Revenue"].n));
 		Assert.Equal(5 * 2 * 2 + 3, Customers.GetHedonicPrice(HatAsset, 3, design(1), design(3)));
 	}
 }

@@ -100,6 +100,10 @@ public class StartTests
 		Game.Run("call view.ui.modal.dialog DialogModal.OnButtonClick view.ui.modal.dialog.content.buttons.1", "wait 1");
 		Assert.Equal("No", chosen);
 		Assert.Null(modals.current);
+		// Closed without a button, the next dialog hands on no choice.
+		modals.Dialog("Exit", "Leave?", p_option => chosen = p_option, "Yes", "No");
+		Game.Run("click view.ui.modal.background modal.background");
+		Assert.Equal("", chosen);
 		// A shortfall opens an error dialog; success opens none.
 		modals.ConsumeDialog(OperationResult.Success);
 		Assert.Null(modals.current);

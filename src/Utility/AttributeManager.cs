@@ -130,12 +130,12 @@ public class AttributeManager {
 				customerGroup.genderAttrList[i],
 				customerGroup.ageAttrList[i]);
 
+            price += willingToPay;
 			// A villager whose price equals an existing row adds to that row's quantity instead of
-			// making a new row, and willingToPay is not yet added when comparing.
+			// making a new row.
 			if (CheckPriceDublicate(list, price)) 
 				continue;
 			
-            price += willingToPay;
 			float quality = (customerGroup.speciesAttrList [i].design + customerGroup.incomeAttrList [i].design + customerGroup.genderAttrList [i].design + customerGroup.ageAttrList [i].design) / 4f;
             
             json.AddField("Quality", quality);

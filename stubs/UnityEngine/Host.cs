@@ -37,6 +37,9 @@ namespace UnityEngine
 
 		public static Action<string> sceneBuilder;
 
+		/// <summary>The last exception that Guard caught (tests).</summary>
+		public static Exception caught;
+
 		/// <summary>Builds a scene with the sceneBuilder: objects made meanwhile are scene-held, and Awake runs once all are built.</summary>
 		public static void BuildScene(string name)
 		{
@@ -234,6 +237,7 @@ namespace UnityEngine
 			{
 				if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
 				Console.Error.WriteLine(e);
+				caught = e;
 			}
 		}
 
