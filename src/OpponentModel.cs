@@ -60,25 +60,28 @@ public class OpponentModel : SellerModel {
     
     public void JsonToQueueActionTransform(JSONObject json){
         VillageModel vm = app.model.game.village;
-        // Reads villager_index, item_name, action_type, and for products product_type, or for
-        // spells select_index.
+        // Reads villager_index, item_name, action_type, and for products product_type and price,
+        // or for spells select_index.
         var villagerIndex = (int)json.GetField("villager_index").n;
                 
         string name = json.GetField("item_name").str;
-        VillageGameModel.Segment segment = vm.game.segments[villagerIndex];
 
         VillageGameModel.Segment.Sale sale = new VillageGameModel.Segment.Sale();
         if (json.GetField("action_type").str == "Product")
         {
             MagitechAsset asset = app.model.game.database.FindByName<MagitechAsset>(name);
+            // A product already quoted in the segment is repriced, as spell.product@click does.
+            var quoted = vm.game.segments[villagerIndex].saleQueue.FindAll(x => x.seller_id == guid && x.product.asset.guid == asset.guid);
+            quoted.ForEach(x => x.price = (int)json.GetField("price").n);
+            if (quoted.Count > 0)
+                return;
             Debug.Log("Product count " + storage.GetProductByGUID(asset.guid, json.GetField("product_type").str).Count);
             // First() throws if no stored product matches the asset and type.
             Storage.Product storageProduct = storage.GetProductByGUID(asset.guid, json.GetField("product_type").str).First();
             sale.product = storageProduct;
             sale.seller_id = guid;
             sale.village_index = villagerIndex;
-            // Remote offers use the asset's list price rather than a price taken from the JSON.
-            sale.price = storageProduct.asset.price;
+            sale.price = (int)json.GetField("price").n;
 
 
             vm.game.segments[villagerIndex].saleQueue.Add(sale);
@@ -93,6 +96,10 @@ public class OpponentModel : SellerModel {
            
             
             spellHndler.ImmediateEffectSpell(this, asset, select_index, vm, json);
+            app.view.ui.village.game.SetWorker(worker, position);
+            // A customer spell is recast each round of its duration, as SpellController keeps one's own.
+            if (asset.target == "customer")
+                vm.game.segments[villagerIndex].spells[guid].Add(new VillageGameModel.Segment.Spell(asset, select_index, json));
             spellCtrl.Record(asset, this, json);
             // A spell costs one mana, with no check that any mana is left.
             mana--;

@@ -117,6 +117,12 @@ public class RecruitmentFrame : View<MagiTech>
                 seller.records[round].worker += diff_worker;
                 seller.records[round].machine += diff_machine;
                 seller.coins -= cost;
+                JSONObject json = new JSONObject();
+                json.AddField("labour", seller.worker);
+                json.AddField("machine", seller.machine);
+                json.AddField("cost", cost);
+                json.AddField("itemType", "Labour");
+                app.controller.game.village.vCtrlView.InventoryUpdate(json);
 
                 // ChangeTab calls Refresh, which reloads the temp counts from the updated seller.
                 factory.ChangeTab("produce");

@@ -181,6 +181,7 @@ public class SpellController : Controller<MagiTech>
 				app.model.game.village.player.activeSpells.Add(json);
 
 				spellHandler.ImmediateEffectSpell(vm.player, current_spell, p_modal.selectIndex, vm, json);
+				app.controller.game.village.vCtrlView.ProductSpellDrop(json);
 
 				app.view.ui.village.game.SetWorker(vm.player.worker, vm.player.position);
 
@@ -211,6 +212,14 @@ public class SpellController : Controller<MagiTech>
 				{
 					item.price = obj.price;
 				}
+				JSONObject json = new JSONObject();
+				json.AddField("villager_index", villager_index);
+				json.AddField("seller_id", player.guid);
+				json.AddField("item_name", product_asset.name);
+				json.AddField("product_type", stTag.tagList[3]);
+				json.AddField("action_type", "Product");
+				json.AddField("price", obj.price);
+				app.controller.game.village.vCtrlView.ProductSpellDrop(json);
 
 				app.controller.game.village.UpdateStore();
 

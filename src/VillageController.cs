@@ -137,6 +137,7 @@ public class VillageController:Controller<MagiTech> {
 				server_data.AddField("item_name", mgtk_item.name);
 				server_data.AddField("product_type", prod_items.magicType);
 				server_data.AddField("action_type","Product");
+				server_data.AddField("price", sale.price);
 				vCtrlView.ProductSpellDrop(server_data);
 
 				m_game.RefreshSegment();
@@ -300,6 +301,7 @@ public class VillageController:Controller<MagiTech> {
 
 			v_game.HandleButtonsAppearance("universal", false);
 			v_game.SetWorker(m_village.player.worker, m_village.player.position);
+			v_game.SetWorker(m_village.opponent.worker, m_village.opponent.position);
 
 			crystalballCtrl.OnAction("Main Menu");
 			

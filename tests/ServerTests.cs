@@ -39,9 +39,11 @@ public class ServerTests
 	const string G = "view.ui.main.game.", Hat = G + "content.buttons.products.items.p-hat", Seg = G + "villagers.customer.";
 	const string Node = "click view.ui.main.level_map.plain.nodes.{0}.circle village.node", End = "click " + G + "content.buttons.turn-end village.turn-end";
 	const string Next = "call " + G + "trade VillageAnimVIew.Next", Factory = "view.ui.modal.factory.container.frame.produce";
+	const string Recruitment = "call view.ui.modal.factory.container.frame.recruitment RecruitmentFrame.", Recruit = Recruitment + "OnWorkerBClick view.ui.modal.factory.container.frame.recruitment.panel.buttons.";
+	const string Store = "call view.ui.modal.store VillageGameStoreModal.", Plus = Store + "AddPrice view.ui.modal.store.content.right.price.plus";
 	static readonly string[] Produce = { "click " + G + "content.buttons.factory modal.factory", "hold " + Factory + ".products.demo production.product 0.1",
 		"call " + Factory + " ProductionFrame.Confirm", "click view.ui.modal.factory.close modal.close" };
-	static string[] Quote(int p_segment) { return new[] { "click " + Hat + " village.product_item", "call view.ui.modal.store VillageGameStoreModal.Apply", "drop " + Seg + p_segment + ".drop village.product " + Hat }; }
+	static string[] Quote(int p_segment, bool p_raise = false) { return new[] { "click " + Hat + " village.product_item", p_raise ? Plus : "wait 0", Store + "Apply", "drop " + Seg + p_segment + ".drop village.product " + Hat }; }
 	static VillageModel Village { get { return Boot.Scenes.app.model.game.village; } }
 	static AttributeManager Customers { get { return Village.game.data.attributeManager; } }
 	static MagitechAsset HatAsset { get { return Boot.Scenes.app.model.game.database.FindByName<MagitechAsset>("Hat"); } }
@@ -103,15 +105,22 @@ public class ServerTests
 		Assert.Equal("Bob", Village.opponent.playerName);
 		Assert.Equal(Village.current.segments.Select(s => s.people), Village.game.segments.Select(s => s.villagers.Count));
 
-		// Bob produces, casts a promotion and quotes on segment 1, then ends his turn first.
+		// Bob hires two workers and a machine, produces, casts a 2-round promotion and quotes on segment 1 at $19.
+		bob(new[] { "click " + G + "content.buttons.factory modal.factory", "call view.ui.modal.factory FactoryModal.ChangeTab recruitment", Recruit + "plus", Recruit + "plus",
+			Recruitment + "SetTab machine", Recruit + "plus", Recruit + "confirm", "click view.ui.modal.factory.close modal.close" });
 		bob(Produce.Concat(new[] { "drop " + Seg + "1.drop spell.customer " + G + "content.buttons.spells.items.sp-promotion", "call view.ui.modal.spell VillageGameSpellModal.Apply" })
-			.Concat(Quote(1)).Concat(new[] { "wait 1", End }).ToArray());
+			.Concat(Quote(1, true)).ToArray());
+		Until(() => Village.game.segments[1].saleQueue.Count > 0, bob);
+		Assert.Equal(19, Village.game.segments[1].saleQueue.Single().price);
+		// He reprices the quote to $29, then ends his turn first.
+		bob(new[] { "wait 1", "click " + Seg + "1.player_list.quote_item(Clone) spell.product", Plus, Store + "Apply", End });
 		var opponent = Village.opponent;
 		Until(() => opponent.isReady, bob);
 		Assert.Equal(10, opponent.storage.GetStoredCount("p-hat", "classic"));
-		Assert.Equal(300 - 15, opponent.coins);
+		Assert.Equal(new[] { 300 - 15 - 100, 5, 2 }, new[] { opponent.coins, opponent.worker, opponent.machine });
 		Assert.Contains(Village.game.queueActionList, a => a.actionType == Kind.Spell && a.player_id == opponent.guid && a.villager_index == 1);
-		Assert.Equal(opponent.guid, Village.game.segments[1].saleQueue.Single().seller_id);
+		var quote = Village.game.segments[1].saleQueue.Single();
+		Assert.Equal(new object[] { opponent.guid, 29 }, new object[] { quote.seller_id, quote.price });
 
 		// Alice quotes and ends second: the sales are resolved here and replayed there.
 		Game.Run(Quote(0));
@@ -121,6 +130,12 @@ public class ServerTests
 		Trade();
 		Assert.Equal(1, Village.game.round);
 		Until(() => log().Contains("coin: " + opponent.coins + "\ncoin: " + Village.player.coins + "\n"), bob);
+		// Round 2: his promotion is recast here too; he casts Hire and ends with nothing quoted.
+		Assert.Equal(2, Village.game.segments[1].tempWillinessToPay[opponent.guid]);
+		bob(new[] { "click " + G + "content.buttons.spells.items.sp-hire spell.cast", "call view.ui.modal.spell VillageGameSpellModal.Apply", End,
+			"call view.ui.modal.dialog DialogModal.OnButtonClick view.ui.modal.dialog.content.buttons.0" });
+		Until(() => opponent.isReady, bob);
+		Assert.Equal(new object[] { 6, "6" }, new object[] { opponent.worker, app.view.ui.village.game.Find<TMPro.TextMeshProUGUI>("content.opponent.worker").text });
 
 		// Bob quits: his Abort ends Alice's match, won by coins, without stars.
 		bool won = Village.player.coins >= opponent.coins;
