@@ -33,6 +33,9 @@ namespace Boot
 			string[] w = p_line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0 || w[0].StartsWith("#"))
 				return;
+			// Pointer input does not reach an object under a CanvasGroup that blocks no raycasts: the engine drops it.
+			if ((w[0] == "click" || w[0] == "hold" || w[0] == "drop" || w[0] == "drag") && Host.TakesNoInput(Scenes.Resolve(w[1])))
+				Console.WriteLine(w[1] + " takes no input (under a CanvasGroup that blocks no raycasts)");
 			switch (w[0])
 			{
 			case "click":

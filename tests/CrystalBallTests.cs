@@ -32,7 +32,7 @@ public class CrystalBallTests
 	/// <summary>Opens the crystal ball, reads every chart (its series, or a table's cells), and optionally closes it.</summary>
 	static List<string> Open(bool p_close = true)
 	{
-		Game.Run("click view.ui.hud.crystal-ball game-hud.crystal-ball", "wait 1");
+		Game.Run("click " + G + "crystalball game-hud.crystal-ball", "wait 1");
 		var lines = new List<string>();
 		foreach (Transform chart in Boot.Scenes.Resolve(Content).transform)
 		{

@@ -15,6 +15,9 @@ public class MatchTests
 	const string G = "view.ui.main.game.", Customer = G + "villagers.customer.", Items = G + "content.buttons.products.items.";
 	const string Store = "call view.ui.modal.store VillageGameStoreModal.", Plus = Store + "AddPrice view.ui.modal.store.content.right.price.plus";
 	const string R = "view.ui.main.result.", Dialog = "call view.ui.modal.dialog DialogModal.OnButtonClick view.ui.modal.dialog.content.buttons.", Close = "click view.ui.main.enter.close village-enter.close";
+	// During play the enter screen takes no input; the game view's own close button sends the same.
+	const string Leave = "click " + G + "content.buttons.close village-enter.close";
+	const string Cleared = "{\"village1\":{\"coins\":150,\"level\":1,\"star\":1}}";
 
 	static VillageModel Village { get { return Boot.Scenes.app.model.game.village; } }
 	static GameDatabaseModel Db { get { return Boot.Scenes.app.model.game.database; } }
@@ -23,13 +26,20 @@ public class MatchTests
 	static string UIText(string p_path) { return Boot.Scenes.Resolve(p_path).GetComponent<Text>().text; }
 	static float Alpha(string p_path) { return Boot.Scenes.Resolve(p_path).GetComponent<CanvasGroup>().alpha; }
 
+	/// <summary>The game scene from the menu, the record saved before it draws the level map.</summary>
+	static MagiTech Campaign(string p_record)
+	{
+		Game.Start("menu");
+		if (p_record != null)
+			PlayerPrefs.SetString("gameRecord", Convert.ToBase64String(Encoding.UTF8.GetBytes(p_record)));
+		return Game.Run("click view.ui.menu.campaign menu.campaign", "wait 2");
+	}
+
 	/// <summary>A match at the village of that level, the name already saved.</summary>
 	static MagiTech Match(int p_level, string p_record = null)
 	{
-		Game.Start("game_zh-tw");
+		Campaign(p_record);
 		PlayerPrefs.SetString("username", "Alice");
-		if (p_record != null)
-			PlayerPrefs.SetString("gameRecord", Convert.ToBase64String(Encoding.UTF8.GetBytes(p_record)));
 		return Game.Run("click view.ui.main.level_map.plain.nodes." + p_level + ".circle village.node", "wait 1",
 			"click view.ui.scout.enter village.enter", "wait 1", "click view.ui.main.enter.start village-enter.start", "wait 12");
 	}
@@ -57,7 +67,7 @@ public class MatchTests
 	[Fact]
 	public void ANodeAsksTheNameOnceThenTheScoutShowsTheVillage()
 	{
-		var app = Game.Start("game_zh-tw");
+		var app = Campaign(Cleared);
 		Game.Run("click view.ui.main.level_map.plain.nodes.1.circle village.node");
 		Assert.IsType<EnterNameModal>(app.view.ui.modal.current);
 		Game.Run("type view.ui.modal.name Alice", "call view.ui.modal.name EnterNameModal.Confirm", "wait 1");
@@ -86,7 +96,7 @@ public class MatchTests
 		Game.Run(Close, "wait 1");
 		Assert.False(app.view.ui.village.enter.group.interactable);
 
-		Game.Run("click view.ui.scout.enter village.enter", "click view.ui.main.enter.start village-enter.start", "wait 12");
+		Game.Run("click view.ui.hud.stats.close game-hud.village", "click view.ui.main.level_map.plain.nodes.1.circle village.node", "click view.ui.scout.enter village.enter", "click view.ui.main.enter.start village-enter.start", "wait 12");
 		Assert.Equal(VillageGameState.GameUpdate, State);
 		Assert.Equal("Meadow", Text(G + "message.title"));
 		var opponent = Assert.IsType<OpponentAIBehavior>(Village.opponent);
@@ -127,7 +137,7 @@ public class MatchTests
 	[Fact]
 	public void TheLastRoundGivesTheResultTheRecordTheRewardAndTheNextVillage()
 	{
-		var app = Match(2, "{\"village1\":{\"coins\":150,\"level\":1,\"star\":1}}");
+		var app = Match(2, Cleared);
 		QuoteFree("p-potion", true);
 		EndTurn();
 		Game.Run("call view.ui.modal.event VillageEventModal.Apply");
@@ -155,12 +165,12 @@ public class MatchTests
 		EndTurn();
 		Game.Run("click " + G + "content.buttons.pause village-game.pause");
 		Assert.Equal("Round 2\n", UIText("view.ui.modal.pause.content.info"));
-		Game.Run("click view.ui.modal.pause.close modal.close", Close);
+		Game.Run("click view.ui.modal.pause.close modal.close", Leave);
 		Assert.Equal(VillageGameState.Idle, State);
 		Game.Run(Dialog + "1");	// No
 		Assert.Equal(VillageGameState.GameUpdate, State);
 		// 125 coins would earn a star; an aborted match earns none and is not recorded.
-		Game.Run(Close, Dialog + "0", "wait 1");
+		Game.Run(Leave, Dialog + "0", "wait 1");
 		Assert.Equal(1, Alpha(R + "title.lose"));
 		Assert.False(PlayerPrefs.HasKey("gameRecord"));
 	}
@@ -238,7 +248,7 @@ public class MatchTests
 	[Fact]
 	public void RoundEndRefulfilsChargesAndPerishesThenTheEventRaisesWillingness()
 	{
-		var app = Match(2);
+		var app = Match(2, Cleared);
 		var segment = Village.game.segments[0];
 		string me = Village.player.guid, rival = Village.opponent.guid;
 		for (int i = 0; i < 7; i++) segment.villagers[i].Purchase(Village.player.storage.inventory[0], 0);

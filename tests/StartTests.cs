@@ -73,6 +73,20 @@ public class StartTests
 	}
 
 	[Fact]
+	public void ALockedNodeTakesNoClickAnOpenNodeScoutsItsVillage()
+	{
+		var app = Game.Start("game_zh-tw");
+		PlayerPrefs.SetString("username", "Alice");
+		var title = app.view.ui.scout.Find<TMPro.TextMeshProUGUI>("info.header.title");
+		Game.Run("click view.ui.main.level_map.plain.nodes.4.circle village.node", "wait 1");
+		Assert.False(app.model.game.village.current);
+		Assert.True(string.IsNullOrEmpty(title.text));
+		Game.Run("click view.ui.main.level_map.plain.nodes.1.circle village.node", "wait 1");
+		Assert.Equal("Meadow", app.model.game.village.current.name);
+		Assert.Equal("Level MEADOW", title.text);
+	}
+
+	[Fact]
 	public void NodeSetsTheHudLevelAndNameAndTheHudGoesBackToTheMap()
 	{
 		var app = Game.Start("game_zh-tw");

@@ -135,8 +135,18 @@ namespace UnityEngine
 			return new PointerEventData(EventSystem.current) { pointerDrag = dragged, position = Input.s_mouse };
 		}
 
+		/// <summary>Whether pointer events pass the object by: a CanvasGroup of it or an ancestor blocks no raycasts.</summary>
+		public static bool TakesNoInput(GameObject g)
+		{
+			for (Transform t = g.m_transform; (object)t != null; t = t.m_parent)
+				foreach (Component c in t.m_gameObject.m_components)
+					if (c is CanvasGroup && !c.m_destroyed && !((CanvasGroup)c).blocksRaycasts) return true;
+			return false;
+		}
+
 		static void Send<T>(GameObject g, Action<T> call)
 		{
+			if (TakesNoInput(g)) return;
 			foreach (Component c in g.m_components.ToArray())
 				if (c is T && !c.m_destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled)) call((T)(object)c);
 		}
