@@ -133,8 +133,11 @@ public class ServerTests
 	[Fact]
 	public void TheRankingIsDrawnFromTheServerAndCachedForWhenItIsDown()
 	{
-		var app = Game.Start("game_zh-tw");
+		// Villages 3 and 4 open: the three before 4 cleared.
+		Game.Start("menu");
 		PlayerPrefs.SetString("username", "Alice");
+		PlayerPrefs.SetString("gameRecord", UtilityGroup.Base64Encode("{\"village1\":{\"star\":1},\"village2\":{\"star\":1},\"village3\":{\"star\":1}}"));
+		var app = Game.Run("click view.ui.menu.campaign menu.campaign", "wait 2");
 		Network.Down(string.Format(Node, 4), "wait 1");
 		Assert.Empty(Ranking());
 		app.model.game.village.game.data.SendToServer(BestHTTP.HTTPMethods.Put, "http://api.game.example/v1/users/ranking-test", "{\"coins\":99999,\"username\":\"Ranker\",\"level\":4}");
