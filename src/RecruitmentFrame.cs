@@ -111,14 +111,14 @@ public class RecruitmentFrame : View<MagiTech>
 				var cost = machine_cost;
                 int round = app.model.game.village.game.round;
 
-				seller.worker += diff_worker;
+				seller.worker = seller.fixedResources.fixedWorker + diff_worker;
 				seller.machine += diff_machine;
                 // The current round's record must exist, or indexing throws.
                 seller.records[round].worker += diff_worker;
                 seller.records[round].machine += diff_machine;
                 seller.coins -= cost;
                 JSONObject json = new JSONObject();
-                json.AddField("labour", seller.worker);
+                json.AddField("labour", seller.fixedResources.fixedWorker);
                 json.AddField("machine", seller.machine);
                 json.AddField("cost", cost);
                 json.AddField("itemType", "Labour");

@@ -257,14 +257,16 @@ public class MatchTests
 		Func<string, string[]> buy = tab => new[] { "click " + G + "factory modal.factory", "wait 1", "call view.ui.modal.factory FactoryModal.ChangeTab recruitment", Recruit + "SetTab " + tab,
 			Recruit + "OnWorkerBClick view.ui.modal.factory.container.frame.recruitment.panel.buttons.plus", Recruit + "OnWorkerBClick view.ui.modal.factory.container.frame.recruitment.panel.buttons.confirm", "click view.ui.modal.factory.close modal.close" };
 		PlayerModel player = Village.player;
+		// A part-time worker (Hire, 3) stays part-time when a machine is bought.
+		Game.Run("click " + G + "content.buttons.spells.items.sp-hire spell.cast", "call view.ui.modal.spell VillageGameSpellModal.SelectAction 1", "call view.ui.modal.spell VillageGameSpellModal.Apply");
 		Game.Run(buy("machine"));
 		EndTurn(true);
-		// The machine bought in round 1 stays, and both were charged with the three workers.
-		Assert.Equal(new[] { 2, 300 - 100 - 15 - 20 }, new[] { player.machine, player.coins });
+		// The machine bought in round 1 stays, and both were charged with the workers.
+		Assert.Equal(new[] { 2, 300 - 100 - 18 - 20 }, new[] { player.machine, player.coins });
 		// A worker hired in round 2 leaves round 1's salary as it was charged.
 		Game.Run(buy("worker"));
-		Assert.Equal(new[] { 15, 20, 20, 20 }, player.records.SelectMany(r => new[] { r.salary, r.maintenance }));
-		Assert.Equal(75, player.totalCost);
+		Assert.Equal(new[] { 18, 20, 20, 20 }, player.records.SelectMany(r => new[] { r.salary, r.maintenance }));
+		Assert.Equal(78, player.totalCost);
 	}
 
 	[Fact]
