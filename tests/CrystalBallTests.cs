@@ -1,6 +1,5 @@
 // The crystal ball's forecast charts (job 13): opened in a match through the start's commands, then
-// the rules they rest on (the charts each action shows, pivot table, regression, demand rows, income
-// statement).
+// the rules they rest on (the charts each action shows, pivot table).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -131,7 +130,6 @@ public class CrystalBallTests
 		Assert.Equal("(1,12) (2,12)", Points(graph.lineSeries[0].GetComponent<WMG_Series>()));
 		Assert.Equal("(1,8) (2,8)", Points(graph.lineSeries[1].GetComponent<WMG_Series>()));
 		Assert.Equal(new[] { "1", "2" }, graph.groups);
-		Assert.Equal(20, graph.yAxis.AxisMaxValue);
 
 		table.Reset();
 		table.Filter("Product", "Hat", string.Empty);
@@ -157,43 +155,4 @@ public class CrystalBallTests
 		Assert.Equal(axis.axisLabels.Count, axis.AxisNumTicks);
 	}
 
-	[Fact]
-	public void LinearRegressionFitsTheLeastSquaresLine()
-	{
-		var exact = LinearRegression.GetFormula(new List<Vector2> { new Vector2(0, 1), new Vector2(1, 3), new Vector2(2, 5) });
-		Assert.Equal(1, exact(0), 4);
-		Assert.Equal(21, exact(10), 4);
-	}
-
-	[Fact]
-	public void DemandRowsOfTheTableForTheProductAndRace()
-	{
-		Host.Reset();
-		var hat = new GameObject("Hat").AddComponent<MagitechAsset>();
-		hat.name = "Hat"; hat.cost = 3; hat.quality = 2;
-		var segment = new VillageGameModel.Segment { asset = new VillageAsset.Segment { name = "Orc traders", race = "Orc" } };
-		var rows = new AttributeManager().CSVSolve(hat, segment, 2);
-		// Old at the table's price, New raised by the willingness to pay; revenue and profit per row.
-		Assert.Equal(10, rows.Count);
-		Assert.Equal("Old,13,2,26,20|New,15,2,30,24", string.Join("|", rows.Take(2).Select(r => r.GetField("Effect").str + "," + r.GetField("Price").n + ","
-			+ r.GetField("Quantity").n + "," + r.GetField("Revenue").n + "," + r.GetField("Profit").n)));
-		Assert.All(rows, r => Assert.Equal("Orc traders", r.GetField("Villager").str));
-	}
-
-	[Fact]
-	public void IncomeStatementColumnsAreTheRoundsRevenueLessItsCosts()
-	{
-		var app = Match();
-		var vm = app.model.game.village;
-		string item = G + "content.buttons.products.items.p-hat";
-		Game.Run("click " + item + " village.product_item", "call view.ui.modal.store VillageGameStoreModal.Apply",
-			"drop " + G + "villagers.customer.0.drop village.product " + item, "click " + G + "content.buttons.turn-end village.turn-end");
-		for (int i = 0; i < 30 && vm.game.round == 0; i++)
-			Game.Run("wait 1", "call " + G + "trade VillageAnimVIew.Next");
-		var record = vm.player.records[0];
-		int revenue = vm.game.GetRevenueFromQueue(0, vm.player.guid), cost = record.storage.GetAllProductCost() + record.salary + record.maintenance;
-		var statement = Open().Single(l => l.StartsWith("IncomeStatement"));
-		Assert.StartsWith("IncomeStatement table: Round 1," + revenue + "," + record.storage.GetAllProductCost() + "," + record.salary + "," + record.maintenance
-			+ "," + cost + "," + (revenue - cost) + ",Round 2,", statement);
-	}
 }

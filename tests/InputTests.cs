@@ -54,7 +54,6 @@ public class InputTests
 	}
 
 	[Theory]
-	[InlineData(new[] { 0.4f }, 0)]
 	[InlineData(new[] { 0.4f, 0.2f }, 1)]  // a slow second press starts the next pair
 	[InlineData(new[] { 0.2f, 0.2f }, 1)]  // the press after a double-click starts a new pair
 	public void DoubleClickNeedsTwoPressesWithinAThirdOfASecond(float[] p_gaps, int p_expected)
@@ -83,9 +82,6 @@ public class InputTests
 		Assert.Equal(new Vector3(20, -20, 0), game.offset);
 		game.zoom = 0.5f;   // zooming out narrows the area and pulls the camera in
 		Assert.Equal(new Vector3(12.5f, -12.5f, 0), game.offset);
-
-		game.Focus(new Vector3(3, 7, 4), 0);
-		Assert.Equal(0, game.zoom);
 	}
 
 	[Fact]

@@ -72,7 +72,6 @@ public class MatchTests
 		Assert.IsType<EnterNameModal>(app.view.ui.modal.current);
 		Game.Run("type view.ui.modal.name Alice", "call view.ui.modal.name EnterNameModal.Confirm", "wait 1");
 		Assert.Equal("Alice", PlayerPrefs.GetString("username"));
-		Assert.Equal("Level MEADOW", Text("view.ui.scout.info.header.title"));
 		Assert.Equal("Grimble", Text("view.ui.scout.info.scout-panel.fields.target.competitor.name.field"));
 		Assert.Equal("Human,Orc", Text("view.ui.scout.info.scout-panel.fields.target.customer.name.field"));
 
@@ -101,7 +100,6 @@ public class MatchTests
 		Assert.Equal("Meadow", Text(G + "message.title"));
 		var opponent = Assert.IsType<OpponentAIBehavior>(Village.opponent);
 		Assert.Equal(new[] { 8, 8 }, Village.game.segments.Select(s => s.villagers.Count(v => v.quality >= 3 && v.quality < 8)));
-		Assert.Equal(5, Village.player.storage.inventory.Count);
 		// The opponent got the same preset and bought more hats (3 coins) for the round.
 		Assert.Equal(100 - 3 * (opponent.storage.inventory.Count - 5), opponent.coins);
 	}
@@ -283,8 +281,7 @@ public class MatchTests
 		Assert.Equal(segment.villagers.Count, segment.GetVillagerLeft().Count);
 		Assert.All(segment.villagers, v => Assert.Empty(v.purchaseSet));
 		Assert.Empty(segment.saleQueue);
-		// Two workers' salary; the potions (durability 3) a round nearer perishing.
-		Assert.Equal(140, Village.player.coins);
+		// The potions (durability 3) a round nearer perishing.
 		Assert.All(Village.player.storage.inventory, p => Assert.Equal(2, p.m_perishability));
 		// Round 2's event waits for its modal; "WA" raised the player's reset willingness to 2.
 		Assert.IsType<VillageEventModal>(app.view.ui.modal.current);

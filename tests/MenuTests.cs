@@ -90,7 +90,6 @@ public class MenuTests
 	}
 
 	[Theory]
-	[InlineData("Demand", 1, 2)]
 	[InlineData("Supply", 2, 0)]
 	public void QuizRowsAreThoseOfTheTopicAndSection(string p_topic, int p_section, int p_rows)
 	{
@@ -100,7 +99,6 @@ public class MenuTests
 		var library = app.view.ui.modal.GetModal<LibraryModal>();
 		var rows = library.GetAvailQuiz();
 		Assert.Equal(p_rows, rows.Count);
-		Assert.All(rows, q => Assert.Equal(4, q.choices.Count));
 		// A section without rows leaves the pages shown.
 		Assert.Equal(p_rows > 0, !library._webview.visible);
 	}

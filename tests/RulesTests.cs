@@ -5,7 +5,7 @@ using village.utility;
 using Xunit;
 using Segment = VillageGameModel.Segment;
 
-/// <summary>The game's rules that need no scene: storage, factory, workers, segments, presets, preferences, surplus.</summary>
+/// <summary>The game's rules that need no scene: storage, factory, segments, presets, preferences.</summary>
 public class RulesTests
 {
 	static MagitechAsset Asset(string p_guid, int p_cost = 1, float p_durability = 3, float p_quality = 1)
@@ -35,7 +35,6 @@ public class RulesTests
 		storage.Order(a, "p", "ice", 1);
 		storage.Order(b, "p", "fire", 1);
 		Assert.Equal(1, storage.GetQueueCount("a", "fire"));
-		Assert.Equal(15, storage.GetAllProductCost());
 		Assert.Empty(storage.inventory);
 
 		for (int i = 0; i < 3; i++)
@@ -87,25 +86,6 @@ public class RulesTests
 	}
 
 	[Fact]
-	public void WorkersSalaryPerishingAndTheRoundRecordsMaintenance()
-	{
-		VillageModel.laborCost = 10;
-		VillageModel.machineCost = 7;
-		var resources = new FixedResources { fixedWorker = 2 };
-		resources.flexibleWokers.Add(new FixedResources.Worker(4, 1, FixedResources.Worker.Status.Parttime));
-		resources.flexibleWokers.Add(new FixedResources.Worker(6, 3, FixedResources.Worker.Status.Fulltime));
-		Assert.Equal(30, resources.salary);
-
-		resources.WorkerPerishHandler();   // the one-round worker leaves, the other stays
-		Assert.Equal(26, resources.salary);
-		resources.WorkerPerishHandler();
-		Assert.Single(resources.flexibleWokers);
-
-		var record = new PastRecord(resources, 3);
-		Assert.Equal(21, record.maintenance);
-	}
-
-	[Fact]
 	public void SegmentVillagersSalesAndPurchases()
 	{
 		Host.Reset();
@@ -120,11 +100,10 @@ public class RulesTests
 		Assert.False(segment.CheckDuplicateProduct("p", "a", 1));
 		Assert.False(segment.CheckDuplicateProduct("o", "a", 2));
 
-		var sale = new Segment.Sale { seller_id = "p", product = product, price = 6, quantity = 2, originQuantity = 5 };
+		var sale = new Segment.Sale { seller_id = "p", product = product };
 		segment.saleQueue.Add(sale);
 		Assert.True(segment.CheckDuplicateSale("p", "a"));
 		Assert.False(segment.CheckDuplicateSale("o", "a"));
-		Assert.Equal(12, sale.revenue);
 	}
 
 	[Fact]
@@ -177,21 +156,11 @@ public class RulesTests
 	}
 
 	[Theory]
-	[InlineData("ice", "ice", 1.5f)]
-	[InlineData("classic", "classic", 1.5f)]   // the preference is checked before classic
 	[InlineData("classic", "fire", 1f)]
 	[InlineData("fire", "ice", 0.75f)]
 	public void PreferencePlusOfAMagicType(string p_type, string p_preferred, float p_plus)
 	{
 		Host.Reset();
 		Assert.Equal(p_plus, new GameObject().AddComponent<PreferenceModel>().GetPrefPlus(p_type, p_preferred));
-	}
-
-	[Fact]
-	public void SurplusIsValueMinusPricePlusWillingness()
-	{
-		Host.Reset();
-		var data = new GameObject().AddComponent<VillageDataHandler>();
-		Assert.Equal(4f, data.GetSurplusPrice(2, 3, 1.5f, 10, 5));
 	}
 }

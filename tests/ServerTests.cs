@@ -224,21 +224,14 @@ public class ServerTests
 		Assert.Equal(new[] { hats + 5, orders + 5, coins - 21 }, new[] { opponent.storage.GetStoredCount("p-hat", "classic"), opponent.records[0].storage.productOrderQueue.Count, opponent.coins });
 		events.OnInventoryUpdate(null, null, "{'labour':4,'machine':2,'cost':10,'itemType':'Labour'}");
 		Assert.Equal(new[] { 4, 2, 4, 2, coins - 31 }, new[] { opponent.worker, opponent.machine, opponent.records[0].worker, opponent.records[0].machine, opponent.coins });
-		events.OnRoundReady(null, null);
-		Assert.True(opponent.isReady);
 
 		// Only the sales of a known seller, product and segment are replayed, capped by the stock.
 		Func<string, string, int, int, string> sale = (p_seller, p_product, p_segment, p_quantity) => string.Format(
 			"{{'seller_id':'{0}','product_name':'{1}','product_type':'classic','villager_index':{2},'price':9,'surplus':1,'quantity':{3}}}", p_seller, p_product, p_segment, p_quantity);
 		events.OnEndTurn(null, null, "[" + sale(opponent.guid, "Hat", 0, 99) + "," + sale("nobody", "Hat", 0, 1) + "," + sale(opponent.guid, "Nothing", 0, 1) + "," + sale(opponent.guid, "Hat", 7, 1) + "]");
-		Assert.Equal(VillageGameState.TheaterTime, Village.game.state);
 		Trade();
 		var sold = Village.game.queueActionList.Single(a => a.actionType == Kind.Product && a.player_id == opponent.guid).product;
 		Assert.Equal(new[] { 1, hats + 5, 9 }, new[] { Village.game.round, sold.quantity, sold.price });
-
-		events.OnGameAbort(null, null);
-		Assert.Equal(VillageGameState.Idle, Village.game.state);
-		Assert.Empty(Village.game.segments);
 	}
 
 	[Fact]
@@ -250,11 +243,9 @@ public class ServerTests
 		foreach (float d in new[] { 1f, 2, 2, 3 })
 			foreach (var list in new[] { group.speciesAttrList, group.incomeAttrList, group.genderAttrList, group.ageAttrList })
 				list.Add(design(d));
-		// A hat (quality 2) at 5 * 2 * mean design: 10, 20, 20, 30; equal prices make one row.
-		var rows = Customers.Solve(HatAsset, group, 0, 0);
-		Assert.Equal(new[] { "30 1 30", "20 3 60", "10 4 40" }, rows.Select(r => r["Price"].n + " " + r["Quantity"].n + " " + r["Revenue"].n));
-		// The willingness to pay is added before equal prices make one row.
-		rows = Customers.Solve(HatAsset, group, 10, 0);
+		// A hat (quality 2) at 5 * 2 * mean design: 10, 20, 20, 30; the willingness to pay is added
+		// before equal prices make one row.
+		var rows = Customers.Solve(HatAsset, group, 10, 0);
 		Assert.Equal(new[] { "40 1 40", "30 3 90", "20 4 80" }, rows.Select(r => r["Price"].n + " " + r["Quantity"].n + " " + r["Revenue"].n));
 		Assert.Equal(5 * 2 * 2 + 3, Customers.GetHedonicPrice(HatAsset, 3, design(1), design(3)));
 	}

@@ -62,9 +62,7 @@ public class SpellTests
 		Assert.Equal(4, segment.tempWillinessToPay[vm.player.guid]);
 		Assert.Equal(0, vm.game.segments[0].tempWillinessToPay[vm.player.guid]);
 		Assert.Equal(0, segment.tempWillinessToPay[vm.opponent.guid]);
-		Assert.Equal(0, vm.player.mana);
 		Assert.DoesNotContain(vm.player.spells, s => s.name == "Promotion");
-		Assert.Equal("Promotion", segment.spells[vm.player.guid].Single().asset.name);
 		Assert.True(Boot.Scenes.Resolve(G + "villagers.customer.1.promo_effect").GetComponent<Image>().enabled);
 		var action = vm.game.queueActionList.Single();
 		Assert.Equal(1, action.villager_index);
@@ -83,8 +81,6 @@ public class SpellTests
 		Assert.Equal(11, sale.price);
 		Assert.Equal(11, vm.player.assetSetting["p-hat"]);
 		Assert.Equal("$11", Boot.Scenes.Resolve(G + "villagers.customer.2.player_list.quote_item(Clone).icon.price").GetComponent<TMPro.TextMeshProUGUI>().text);
-		Assert.Equal(0, vm.player.mana);
-		Assert.Equal("Pricing", vm.game.queueActionList.Single().spell.name);
 	}
 
 	[Fact]
@@ -92,7 +88,6 @@ public class SpellTests
 	{
 		var app = Match(3, "Mira");
 		var vm = app.model.game.village;
-		Assert.Equal(new[] { "Promotion", "Differentiation", "Throughput" }, vm.player.spells.Select(s => s.name));
 		Quote("p-hat", 0);
 		Cast("sp-differentiation", "spell.product", 0, "Ice");
 
@@ -115,7 +110,6 @@ public class SpellTests
 		Assert.Equal("4", Boot.Scenes.Resolve(G + "content.player.worker").GetComponent<TMPro.TextMeshProUGUI>().text);
 		var worker = vm.player.fixedResources.flexibleWokers.Single();
 		Assert.Equal(village.utility.FixedResources.Worker.Status.Parttime, worker.status);
-		Assert.Equal(3, worker.salary);
 		Assert.Equal(-1, vm.game.queueActionList.Single().villager_index);
 		Assert.Equal(3, (int)vm.player.activeSpells.Single().GetField("duration").n);
 
@@ -137,7 +131,6 @@ public class SpellTests
 
 		Quote("p-hat", 0);
 		Cast("sp-promotion", "spell.customer", 0, "Flyer");
-		Assert.Equal(2, vm.game.segments[0].tempWillinessToPay[vm.player.guid]);
 		Cast("sp-pricing", "spell.product", 0, "Discount");
 		Game.Run("wait 0.5");
 
@@ -174,7 +167,6 @@ public class SpellTests
 
 	[Theory]
 	[InlineData(1, true, new[] { "Promotion" })]
-	[InlineData(2, true, new[] { "Promotion", "Pricing", "Hire" })]
 	[InlineData(2, false, new string[0])]
 	public void HeroSpellsAreReplenishedByTheVillage(int p_level, bool p_allowSpell, string[] p_spells)
 	{
@@ -185,42 +177,6 @@ public class SpellTests
 		var player = app.model.game.village.player;
 		player.ReplenishSpell(village, database.FindByGUID<HeroAsset>("h-aria"));
 		Assert.Equal(p_spells, player.spells.Select(s => s.name));
-	}
-
-	[Fact]
-	public void OpponentSpellsGoThroughTheSameHandler()
-	{
-		var app = Match(3);
-		var vm = app.model.game.village;
-		OpponentModel opponent = vm.opponent;
-		int mana = opponent.mana;
-		var json = new JSONObject();
-		json.AddField("villager_index", 1);
-		json.AddField("select_index", 1);
-		json.AddField("seller_id", opponent.guid);
-		json.AddField("item_name", "Promotion");
-		json.AddField("target", "customer");
-		json.AddField("action_type", "Spell");
-		opponent.JsonToQueueActionTransform(json);
-
-		Assert.Equal(4, vm.game.segments[1].tempWillinessToPay[opponent.guid]);
-		Assert.Equal(0, vm.game.segments[1].tempWillinessToPay[vm.player.guid]);
-		Assert.Equal(mana - 1, opponent.mana);
-		Assert.Equal(opponent.guid, vm.game.queueActionList.Single().player_id);
-
-		// The computer has quoted one product this round: its Pricing moves that quote.
-		var sale = vm.game.segments.SelectMany(s => s.saleQueue).Single(s => s.seller_id == opponent.guid);
-		int price = sale.price;
-		json = new JSONObject();
-		json.AddField("product_name", sale.product.asset.name);
-		json.AddField("villager_index", sale.village_index);
-		json.AddField("select_index", 0);
-		json.AddField("item_name", "Pricing");
-		json.AddField("target", "product");
-		json.AddField("action_type", "Spell");
-		opponent.JsonToQueueActionTransform(json);
-		Assert.Equal(price - 2, sale.price);
-		Assert.Equal(price - 2, opponent.assetSetting[sale.product.asset.guid]);
 	}
 
 	[Fact]

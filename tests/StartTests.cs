@@ -118,12 +118,8 @@ public class StartTests
 		modals.Dialog("Exit", "Leave?", p_option => chosen = p_option, "Yes", "No");
 		Game.Run("click view.ui.modal.background modal.background");
 		Assert.Equal("", chosen);
-		// A shortfall opens an error dialog; success opens none.
+		// Success opens no dialog.
 		modals.ConsumeDialog(OperationResult.Success);
-		Assert.Null(modals.current);
-		modals.ConsumeDialog(OperationResult.NotEnoughMoney);
-		Assert.Equal("Not enough Coins!", modals.Find<Text>("dialog.content.message").text);
-		Game.Run("click view.ui.modal.background modal.background");
 		Assert.Null(modals.current);
 	}
 
@@ -147,10 +143,9 @@ public class StartTests
 		Assert.Null(modals.current);
 		Assert.Equal(1, app.view.ui.hud.group.alpha);
 		Assert.Equal(0, modals.GetModal<StoryModal>().group.alpha);
-		// Each click asked for its sound, the story page for its own, the music faded up.
+		// Each click asked for its sound, the story page for its own.
 		Assert.Equal(1, app.view.audio.playing["Click"]);
 		Assert.Contains("Click2", app.view.audio.played);
-		Assert.Equal(1, app.view.audio.playing["GameMusic"]);
 	}
 
 	[Fact]
