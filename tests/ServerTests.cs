@@ -194,9 +194,10 @@ public class ServerTests
 		foreach (bool up in new[] { true, false })
 		{
 			bool called = false;
-			Customers.RetrieveCustomerFromAPI(farmers.people, () => called = true);
-			if (up) Game.Run("wait 0.1");
-			else Network.Down("wait 0.1");
+			// The request asks the proxy on its own thread: the server is down from before it is sent.
+			Network.up = up;
+			try { Customers.RetrieveCustomerFromAPI(farmers.people, () => called = true); Game.Run("wait 0.1"); }
+			finally { Network.up = true; }
 			Assert.True(called);
 			Assert.Equal(up, Customers.hasInternet);
 			// Attributes 1, 6, 9, 12 of the filter keys; the demand adds up to every villager.
