@@ -156,7 +156,8 @@ public class ServerTests
 		Network.Down(string.Format(Node, 4), "wait 1");
 		Assert.Empty(Ranking());
 		app.model.game.village.game.data.SendToServer(BestHTTP.HTTPMethods.Put, "http://api.game.example/v1/users/ranking-test", "{\"coins\":99999,\"username\":\"Ranker\",\"level\":4}");
-		Game.Run(string.Format(Node, 4), "wait 1");
+		// The record is sent on its own thread: let it reach the server before the ranking is asked.
+		Game.Run("wait 0", string.Format(Node, 4), "wait 1");
 		Assert.Equal("Ranker 99999 1.", Ranking()[0]);
 		// Down: the list cached from the last reply.
 		string[] shown = Ranking();
@@ -182,7 +183,7 @@ public class ServerTests
 		}
 		JSONObject record = app.model.game.save.gameRecord.GetField("village1");
 		Assert.Equal(name, record.GetField("username").str);
-		Game.Run("click view.ui.main.result.ok village.result.ok", string.Format(Node, 1), "wait 1");
+		Game.Run("wait 0", "click view.ui.main.result.ok village.result.ok", string.Format(Node, 1), "wait 1");
 		Assert.Contains(Ranking(), r => r.StartsWith(name + " " + record.GetField("coins").n));
 	}
 
