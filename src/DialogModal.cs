@@ -39,12 +39,12 @@ public class DialogModal : Modal
 		Find<Text>("content.title").text = p_title;
 		Find<Text>("content.message").text = p_message;
 
-		// Messages over 20 characters get a resized content box. Shorter ones restore the size
-		// recorded in Awake.
+		// Messages over 20 characters get the content box recorded in Awake, 80 taller at top and
+		// bottom. Shorter ones restore the box as recorded.
 		if(p_message.Length > 20)
 		{
-			dialog_s.offsetMin = new Vector2(dialog_s.offsetMin.x, dialog_s.offsetMin.x - 80f);
-			dialog_s.offsetMax = new Vector2(dialog_s.offsetMax.x, dialog_s.offsetMin.x + 80f);
+			dialog_s.offsetMin = new Vector2(dialog_s.offsetMin.x, originalOffsetMin.y - 80f);
+			dialog_s.offsetMax = new Vector2(dialog_s.offsetMax.x, originalOffsetMax.y + 80f);
 		}
 		else
 		{
