@@ -75,17 +75,18 @@ public class DialogModal : Modal
 	}
 	protected override float OnModalClose ()
 	{
-		// The callback is cleared before it is invoked. A callback that opens another dialog keeps
-		// the new callback, and each callback fires at most once.
+		// The callback is cleared before it is invoked, and the panels are hidden first. A callback
+		// that opens another dialog keeps the new callback and its shown content, and each callback
+		// fires at most once.
 		Action<string> e = OnClose;
 		OnClose = null;
+		((RectTransform)dialog_l).gameObject.SetActive(false);
+		((RectTransform)dialog_s).gameObject.SetActive(false);
 		if(e != null)
 		{
 			e(result);
 		}
 
-		((RectTransform)dialog_l).gameObject.SetActive(false);
-		((RectTransform)dialog_s).gameObject.SetActive(false);
 		return base.OnModalClose ();
 	}
 

@@ -103,10 +103,12 @@ public class ModalView : View<MagiTech>
 	{
 		if(current)
 		{
+			// Taken off the stack before its Close, so a modal that the close opens stays on it.
+			Modal t_modal = current;
 			if(current.useBackground)
 				m_bkg_fade.Out(0);
-			current.Close();
-			opened.Remove(current);
+			opened.Remove(t_modal);
+			t_modal.Close();
 		}
 		else
 		{

@@ -118,6 +118,15 @@ public class StartTests
 		modals.Dialog("Exit", "Leave?", p_option => chosen = p_option, "Yes", "No");
 		Game.Run("click view.ui.modal.background modal.background");
 		Assert.Equal("", chosen);
+		// A callback may open the next dialog: it is shown, and its own choice reaches its callback.
+		modals.Dialog("Exit", "Leave?", p_option => modals.Dialog("Sure?", "Really leave?", p_again => chosen = p_again, "Yes"), "Yes", "No");
+		Game.Run("call view.ui.modal.dialog DialogModal.OnButtonClick view.ui.modal.dialog.content.buttons.0", "wait 1");
+		Assert.True(modals.Find<RectTransform>("dialog.content").gameObject.activeInHierarchy);
+		Assert.Equal(1, modals.GetModal<DialogModal>().group.alpha);
+		Assert.Equal("Really leave?", modals.Find<Text>("dialog.content.message").text);
+		Game.Run("call view.ui.modal.dialog DialogModal.OnButtonClick view.ui.modal.dialog.content.buttons.0", "wait 1");
+		Assert.Equal("Yes", chosen);
+		Assert.Null(modals.current);
 		// Success opens no dialog.
 		modals.ConsumeDialog(OperationResult.Success);
 		Assert.Null(modals.current);
