@@ -14,10 +14,12 @@ using village.utility;
 public class VillageRankingView : View<MagiTech>
 {
     private RectTransform container;
+    private float containerHeight;
 	// Use this for initialization
 	private void Start ()
     {
         container = Find<RectTransform>("scroll.content");
+        containerHeight = container.sizeDelta.y;
 	}
 
     public void ShowRanking()
@@ -100,5 +102,7 @@ public class VillageRankingView : View<MagiTech>
         {
             Destroy(go.gameObject);
         }
+        // The rows' height goes with them.
+        container.sizeDelta = new Vector2(container.sizeDelta.x, containerHeight);
     }
 }

@@ -155,6 +155,8 @@ public class ServerTests
 		var app = Game.Run("click view.ui.menu.campaign menu.campaign", "wait 2");
 		Network.Down(string.Format(Node, 4), "wait 1");
 		Assert.Empty(Ranking());
+		var list = Boot.Scenes.Resolve("view.ui.scout.info.ranking.scroll.content").GetComponent<RectTransform>();
+		float empty = list.sizeDelta.y;
 		app.model.game.village.game.data.SendToServer(BestHTTP.HTTPMethods.Put, "http://api.game.example/v1/users/ranking-test", "{\"coins\":99999,\"username\":\"Ranker\",\"level\":4}");
 		// The record is sent on its own thread: let it reach the server before the ranking is asked.
 		Game.Run("wait 0", string.Format(Node, 4), "wait 1");
@@ -163,6 +165,8 @@ public class ServerTests
 		string[] shown = Ranking();
 		Network.Down(string.Format(Node, 3), "wait 1", string.Format(Node, 4), "wait 1");
 		Assert.Equal(shown, Ranking());
+		// Each drawing sizes the list to its rows alone.
+		Assert.Equal(empty + 60 * shown.Length, list.sizeDelta.y);
 	}
 
 	[Fact]
