@@ -4,6 +4,7 @@ using thelab.mvc;
 public class ScreenView : View<MagiTech>
 {
 	private Vector2 m_start_pos;
+	private int m_cull;
 	private void Start()
 	{
 		// Remembered so that Cull(false) can put the screen back where it was laid out.
@@ -11,17 +12,18 @@ public class ScreenView : View<MagiTech>
 	}
 	/// <summary>
 	/// Hides by moving the screen 10000 units right instead of deactivating it. A positive delay
-	/// reruns this after d seconds.
+	/// reruns this after d seconds, unless another Cull came in the meantime.
 	/// </summary>
 	public void Cull(bool p_flag, float d = 0)
 	{
+		int t_cull = ++m_cull;
 		if(d <= 0)
 		{
 			GetComponent<RectTransform>().anchoredPosition = p_flag ? new Vector2(10000, 0) : m_start_pos;
 		}
 		else
 		{
-			GameSingletonView.SimpleCoroutine(()=>{Cull(p_flag);}, d);
+			GameSingletonView.SimpleCoroutine(()=>{if(t_cull == m_cull) Cull(p_flag);}, d);
 		}
 	}
 	public virtual void Hide()

@@ -123,6 +123,7 @@ public class InputTests
 		context.Open();   // reopened at the mouse before the close's cull
 		Host.Run(0.5f);
 		Assert.True(context.gameObject.activeSelf);
+		Assert.Equal(Vector2.zero, view.GetComponent<RectTransform>().anchoredPosition);
 
 		view.Close();
 		Host.Run(0.5f);
