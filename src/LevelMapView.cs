@@ -86,14 +86,14 @@ public class LevelMapView : VillageViewTemplate
     }
 
     /// <summary>
-    /// Open the new map before closing the old one; if the same name is passed, the second call
-    /// fades it back out.
+    /// Open the new map before closing the old one; the map already shown stays open.
     /// </summary>
     public void ChangeMap(string mapName)
     {
 
         SetCanvas(Find<CanvasGroup>(mapName), true);
-        SetCanvas(Find<CanvasGroup>(currentMap), false);
+        if (mapName != currentMap)
+            SetCanvas(Find<CanvasGroup>(currentMap), false);
         currentMap = mapName;
     }
 

@@ -99,6 +99,11 @@ public class StartTests
 		Game.Run("click view.ui.hud.stats.close game-hud.village", "wait 1");
 		Assert.Equal(1, app.view.ui.village.levelMap.group.alpha);
 		Assert.Equal(0, app.view.ui.village.enter.group.alpha);
+		// Choosing the map already shown keeps it open.
+		Game.Run("call view.ui.main.level_map LevelMapView.ChangeMap plain", "wait 1");
+		CanvasGroup plain = app.view.ui.village.levelMap.Find<CanvasGroup>("plain");
+		Assert.Equal(1, plain.alpha);
+		Assert.True(plain.blocksRaycasts);
 	}
 
 	[Fact]
