@@ -127,19 +127,19 @@ public class HudView : View<MagiTech>
 			ShowButtons();
 			Vector2 v = big.anchoredPosition;
 			v.y = -100;
+			big.anchoredPosition = v;
 			cookieEnabled = true;
 
 			CanvasGroup group = GetComponent<CanvasGroup>();
 			group.alpha = 1;
 			group.interactable = true;
 			group.blocksRaycasts = true;
-			// Both the stats top edge and the buttons bottom edge get the buttons' offsetMin with
-			// y zeroed.
+			// The stats top edge and the buttons bottom edge each keep their own x with y zeroed.
 			Vector2 dir = stats.offsetMax;
 			dir.y = 0;
+			stats.offsetMax = dir;
 			dir = buttons.offsetMin;
 			dir.y = 0;
-			stats.offsetMax = dir;
 			buttons.offsetMin = dir;
 
 			app.view.ui.hud.Find<ButtonView>("stats/close").notification = "game-hud.village";
