@@ -73,7 +73,7 @@ public class MenuController:Controller<MagiTech> {
 	public void EnterGame() {
 		CanvasGroup canvas = app.view.ui.Find<CanvasGroup>("menu");
 		UIUtility.Fade(canvas, 0, 1);
-		app.view.audio.Fade<GameAudioType>(GameAudioType.VillageMusic, 0, 1);
+		app.view.audio.Fade<GameAudioType>(GameAudioType.GameMusic, 0, 1);
 		// The scene loads after the one-second fade so the transition is visible.
 		StartCoroutine(UtilityGroup.AnimDelay(1, ()=>{
 			app.SceneLoad("game_zh-tw");
