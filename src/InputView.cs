@@ -89,6 +89,7 @@ public class InputView : View<MagiTech>
 		get
 		{
 			Vector3 pos = app.view.game.camera.camera.ScreenToWorldPoint(mouse.position);
+			pos.y = 0;
 			return pos;
 		}
 	}
