@@ -164,6 +164,8 @@ public class LibraryModal : Modal
 
 		int space;
 
+		bool closed;
+
 		public WebContent(UniWebView p_webview)
 		{
 			_webview = p_webview;
@@ -186,20 +188,24 @@ public class LibraryModal : Modal
 
         public void Close()
         {
+            closed = true;
             _webview.Hide(false, UniWebViewTransitionEdge.None, 0f, () => { });
         }
 
         public void Show()
         {
+            closed = false;
             _webview.Show(false, UniWebViewTransitionEdge.None, 0.4f);
         }
         
 		/// <summary>
-		/// The page is shown only after it finishes loading, whether or not loading succeeded.
+		/// The page is shown after it finishes loading, whether or not loading succeeded, unless
+		/// it was closed (for the quiz, or with the modal) in the meantime.
 		/// </summary>
 		protected void OnLoadComplete(UniWebView webView, bool success, string errorMessage)
 		{
-			_webview.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
+			if (!closed)
+				_webview.Show(false, UniWebViewTransitionEdge.None, 0.4f, null);
 		}
 
 		protected void OnReceivedMessage(UniWebView webView, UniWebViewMessage message)
