@@ -98,7 +98,9 @@ public class RecruitmentFrame : View<MagiTech>
 					tempMachine--;
 					RefreshWorkerAddPanel ();
 				} else {
-					if (tempWorker <= 0) {
+					// Part-time workers are not dismissed here: confirm counts the change against the
+					// full-time ones.
+					if (tempWorker <= seller.fixedResources.flexibleWokers.Count) {
 						return;
 					}
 					tempWorker--;

@@ -106,6 +106,25 @@ public class FactoryTests
 	}
 
 	[Fact]
+	public void RecruitmentDismissesFullTimeWorkersOnly()
+	{
+		Game.Start("menu");
+		PlayerPrefs.SetString("username", "Alice");
+		PlayerPrefs.SetString("gameRecord", Utility.UtilityGroup.Base64Encode("{\"village1\":{\"star\":1},\"village2\":{\"star\":1}}"));
+		var app = Game.Run("click view.ui.menu.campaign menu.campaign", "wait 2", "click view.ui.main.level_map.plain.nodes.3.circle village.node", "wait 1",
+			"click view.ui.scout.enter village.enter", "wait 1", "click view.ui.main.enter.start village-enter.start", "wait 12",
+			"click view.ui.main.game.content.buttons.spells.items.sp-hire spell.cast", "call view.ui.modal.spell VillageGameSpellModal.SelectAction 1",
+			"call view.ui.modal.spell VillageGameSpellModal.Apply", "click view.ui.main.game.factory modal.factory", "wait 1",
+			"call view.ui.modal.factory FactoryModal.ChangeTab recruitment");
+		var player = app.model.game.village.player;
+		// Three full-time workers and a part-time one (Hire): the three go, the part-time one stays.
+		for (int i = 0; i < 4; i++)
+			Game.Run(Press + "minus");
+		Game.Run(Press + "confirm");
+		Assert.Equal(new[] { 0, 1 }, new[] { player.fixedResources.fixedWorker, player.worker });
+	}
+
+	[Fact]
 	public void TutorialPagesFollowOneAnother()
 	{
 		var app = Game.Start("game_zh-tw");
