@@ -73,7 +73,7 @@ public class CrystalBallTests
 		var app = Match();
 		var ctrl = app.controller.game.village.crystalballCtrl;
 		var main = Open();
-		Assert.Contains("Marginal Human townsfolk MR: (3,10) (5,7) (6,4) (7,2) (8,-8)", main);
+		Assert.Contains("Marginal Human townsfolk MR: (2,12) (3,10) (5,7) (6,4) (7,2) (8,-8)", main);
 		Assert.Contains("Marginal MC: (0,3) (10,3)", main);
 		Assert.Contains("DemandTrend 1: (1,14) (2,10)", main);
 		Assert.Contains("IncomeStatement table: Round 1,0,0,15,10,25,-25,Revenue,Direct Mateirals,Direct Labour,Overhead,Total Cost,Profit Margin", main);
@@ -103,6 +103,11 @@ public class CrystalBallTests
 		Assert.Contains("SegmentTrend Human: (1,10) (2,14) (3,17)", evt);
 		Assert.Contains("Bubble Orc: (0.8,1.6) (1.7,1.4)", differentiation);
 		Assert.Contains("CustomerComparison Hat: (1,0.6) (2,0.7)", differentiation);
+	}
+
+	static IEnumerable<string> SeriesNames(WMG_Axis_Graph p_graph)
+	{
+		return p_graph.lineSeries.Select(s => s.GetComponent<WMG_Series>().seriesName);
 	}
 
 	static WMG_Axis_Graph Graph()
@@ -137,6 +142,57 @@ public class CrystalBallTests
 		Assert.Equal(new[] { 0, 1 }, table.filterLineIndex);
 		table.Filter("Effect", "New", string.Empty);
 		Assert.Empty(table.filterLineIndex);
+	}
+
+	[Fact]
+	public void PivotTableWithoutCategoriesCountsAndAveragesTheRows()
+	{
+		Host.Reset();
+		var graph = Graph();
+		var table = new PivotTable(graph, new List<JSONObject> { Row("A", 1, 10, "Hat"), Row("B", 2, 8, "Hat"), Row("A", 3, 6, "Hat") });
+		table.Reset();
+		table.Prepare(new string[0], new string[0], new[] { "Price" });
+		Assert.Equal("(1,8)", Points(graph.lineSeries[0].GetComponent<WMG_Series>()));
+		table.Reset();
+		table.currentAction = PivotTable.Action.Count;
+		table.Prepare(new string[0], new string[0], new[] { "Villager" });
+		Assert.Equal("(1,3)", Points(graph.lineSeries[0].GetComponent<WMG_Series>()));
+	}
+
+	[Fact]
+	public void PivotTableByCategoryLabelsItsPointsAndTakesAnyKeys()
+	{
+		Host.Reset();
+		var graph = Graph();
+		var table = new PivotTable(graph, new List<JSONObject> { Row("A", 1, 10, "Potion"), Row("B", 2, 8, "Hat"), Row("A", 2.5f, 6, "Wand") });
+		table.Reset();
+		table.Prepare(new[] { "Product" }, new string[0], new[] { "Price", "Quantity" });
+		// Text categories in sorted order, each series led by its own first value.
+		Assert.Equal(new[] { "Hat", "Potion", "Wand" }, graph.groups);
+		Assert.Equal("(0,2) (0,2) (1,1) (2,2.5)", Points(graph.lineSeries[1].GetComponent<WMG_Series>()));
+		table.Reset();
+		table.Prepare(new[] { "Quantity" }, new string[0], new[] { "Price" });
+		Assert.Equal("(0,10) (1,10) (2,8) (2.5,6)", Points(graph.lineSeries[0].GetComponent<WMG_Series>()));
+		// Filtered down to no rows: an empty chart.
+		table.Reset();
+		table.Filter("Product", "Sword", string.Empty);
+		table.Prepare(new[] { "Product" }, new string[0], new[] { "Price" });
+		Assert.Empty(graph.groups);
+	}
+
+	[Fact]
+	public void PivotTableSeriesOfOnePointKeepAZeroAndGetMarginalRevenue()
+	{
+		Host.Reset();
+		var graph = Graph();
+		var row = Row("A", 1, 10, "Hat");
+		row.AddField("Cost", 3);
+		var table = new PivotTable(graph, new List<JSONObject> { row, Row("B", 2, 0, "Hat") });
+		table.Reset();
+		table.showMR = true;
+		table.Prepare(new string[0], new[] { "Villager" }, new[] { "Price" });
+		Assert.Equal(new[] { "A", "B", "A MR", "B MR", "MC" }, SeriesNames(graph));
+		Assert.Equal("(1,0)", Points(graph.lineSeries[1].GetComponent<WMG_Series>()));
 	}
 
 	[Theory]

@@ -178,9 +178,9 @@ namespace Utility
             Dictionary<string, PivotTable.Data> dataTable = new Dictionary<string, Data>();
             for(int i = 0; i < dataList.Length; i++)
             {
-                // Data(0) starts count at 1, so this cell's count is one more than the number of
-                // numeric rows.
+                // Data(0) starts count at 1, so it is set back to 0 and only the rows below count.
                 PivotTable.Data data = new PivotTable.Data(0);
+                data.count = 0;
                 var distinctList = new List<string>();
                 for (int j = 0; j < filterLineIndex.Count; j++)
                 {
@@ -193,13 +193,12 @@ namespace Utility
                         distinctList.Add(jsonValue);
                     }
 
-                    // A non-numeric value overwrites both totals with its 1-based rank among
-                    // distinct values seen so far, so for text columns Average comes out as 1 and
-                    // Sum equals Count.
+                    // A non-numeric value overwrites the sum with its 1-based rank among distinct
+                    // values seen so far and counts as one row.
                     if (!float.TryParse(jsonValue, out value))
                     {
                         data.sum = distinctList.IndexOf(jsonValue) + 1;
-                        data.count = distinctList.IndexOf(jsonValue) + 1;
+                        data.count++;
                         continue;
                     }
 
@@ -302,10 +301,9 @@ namespace Utility
 
             var categoryKeyList = dataTable.Keys.ToList();
 
-            // Categories sort numerically only when the first key parses as an int; a later
-            // non-integer key then makes int.Parse throw.
+            // Categories sort numerically only when every key parses as an int.
             int temp;
-            if(int.TryParse(categoryKeyList[0], out temp))
+            if(categoryKeyList.All(s => int.TryParse(s, out temp)))
             {
                 var intCategory = categoryKeyList.Select(s => int.Parse(s)).ToList();
                 intCategory.Sort();
@@ -344,15 +342,15 @@ namespace Utility
 
             for(int i = 0; i < seriesArray.Length; i++)
             {
-                // Each series gets a leading point at x = 0 with the first y collected, so lines
-                // start at the y axis.
-                seriesArray[i].pointValues.Insert(0, new Vector2(0, yList[0]));
+                // Each series gets a leading point at x = 0 with its own first y, so lines start at
+                // the y axis; a series without points starts at 0.
+                seriesArray[i].pointValues.Insert(0, new Vector2(0, seriesArray[i].pointValues.Select(p => p.y).FirstOrDefault()));
             }
 
 
             mWMGAxisGraph.xAxis.AxisTitleString = categoryOne[0];
             mWMGAxisGraph.yAxis.AxisTitleString = dataList[0];
-            this.SetGroup("x", categoryList);
+            this.SetGroup("x", categoryKeyList);
         }
 
         /// <summary>
@@ -429,7 +427,7 @@ namespace Utility
                     return a.x.CompareTo(b.x);
                 });
 
-                // With a single point, a y of 0 is filled from index 1 and throws; see
+                // With a single point there is nothing to fill a y of 0 from, so it stays; see
                 // BalanceEmptyValue.
                 newSeries = BalanceEmptyValue(newSeries);
 
@@ -513,9 +511,8 @@ namespace Utility
 
             int categoryKeyINt;
             List<string> categoryTwoKey = dataTable.Keys.ToList();
-            // Same integer sort as BuildDataCategory; it applies only when the first key parses as
-            // int.
-            if (int.TryParse(categoryTwoKey[0], out categoryKeyINt))
+            // Same integer sort as BuildDataCategory; it applies only when every key parses as int.
+            if (categoryTwoKey.All(s => int.TryParse(s, out categoryKeyINt)))
             {
                 List<int> intCategory = categoryTwoKey.Select(s => int.Parse(s)).ToList();
                 intCategory.Sort();
@@ -583,10 +580,10 @@ namespace Utility
         {
             // The x maximum is rounded only above 5, so small integer category counts keep an
             // exact right edge.
-            this.mWMGAxisGraph.xAxis.AxisMaxValue = (xList.Max() > 5) ? UtilityGroup.RoundUp((int)xList.Max()) : (int)xList.Max();
+            this.mWMGAxisGraph.xAxis.AxisMaxValue = (xList.DefaultIfEmpty().Max() > 5) ? UtilityGroup.RoundUp((int)xList.Max()) : (int)xList.DefaultIfEmpty().Max();
             this.mWMGAxisGraph.xAxis.AxisMinValue = 0;
 
-            this.mWMGAxisGraph.yAxis.AxisMaxValue = UtilityGroup.RoundUp((int)yList.Max());
+            this.mWMGAxisGraph.yAxis.AxisMaxValue = UtilityGroup.RoundUp((int)yList.DefaultIfEmpty().Max());
             this.mWMGAxisGraph.yAxis.AxisMinValue = 0;
             this.mWMGAxisGraph.xAxis.SetLabelsUsingMaxMin = false;
 
@@ -596,9 +593,9 @@ namespace Utility
             //sorting
             float temp;
 
-            // Group labels sort numerically only when the first label parses; numbers are written
-            // back with float.ToString, so "05" becomes "5".
-            if (float.TryParse(axisList[0], out temp))
+            // Group labels sort numerically only when every label parses; numbers are written back
+            // with float.ToString, so "05" becomes "5".
+            if (axisList.All(s => float.TryParse(s, out temp)))
             {
                 var intAxisList = axisList.Select(s => float.Parse(s)).ToList();
                 intAxisList.Sort();
@@ -618,9 +615,8 @@ namespace Utility
 
         /// <summary>
         /// MR at point i is the change in x*y over the change in x from point i-1. For example,
-        /// (2,10) then (4,7) gives (28-20)/(4-2) = 4. The loop starts at 2 so it skips the leading
-        /// x = 0 point that BuildDataCategory inserts. Equal x values on neighbouring points divide
-        /// by zero.
+        /// (2,10) then (4,7) gives (28-20)/(4-2) = 4. The loop starts at 1, so a series' first point
+        /// has no MR of its own. Equal x values on neighbouring points divide by zero.
         /// </summary>
         public void AddMarginalRevenue(WMG_Axis_Graph mgraph)
         {
@@ -635,7 +631,7 @@ namespace Utility
                 WMG_Series wmgSeries = mgraph.lineSeries[SeriesIndex].GetComponent<WMG_Series>();
                 WMG_List<Vector2> listValues = wmgSeries.pointValues;
                 List<Vector2> newValues = new List<Vector2>();
-                for (int i = 2; i < listValues.Count; i++)
+                for (int i = 1; i < listValues.Count; i++)
                 {
                     float totalPrice = listValues[i].x * listValues[i].y;
                     float previousTotalPrice = listValues[i - 1].x * listValues[i - 1].y;
@@ -656,9 +652,9 @@ namespace Utility
 
             }
 
-            // Min throws if no series has at least three points. The y axis is lowered only when
-            // MR goes negative.
-            int tempMin = UtilityGroup.RoundDown((int)yList.Min());
+            // With no MR point (no series of two points or more) the minimum is taken as 0. The y
+            // axis is lowered only when MR goes negative.
+            int tempMin = UtilityGroup.RoundDown((int)yList.DefaultIfEmpty().Min());
             mgraph.yAxis.AxisMinValue = tempMin > 0 ? 0 : tempMin;
             this.AddMarginalCost(mgraph);
             this.BeautifyXYLabel(mgraph.yAxis);
@@ -795,8 +791,8 @@ namespace Utility
 
         /// <summary>
         /// Replaces each y of 0 with the mean of the previous point and the next non-zero point, or
-        /// with the previous y at the end. A zero first point copies the next y and throws on a
-        /// one-point list. This works in place, so filled values feed later gaps.
+        /// with the previous y at the end. A zero first point copies the next y; a lone point keeps
+        /// its own. This works in place, so filled values feed later gaps.
         /// </summary>
         public List<Vector2> BalanceEmptyValue(List<Vector2> pointValueList)
         {
@@ -811,7 +807,7 @@ namespace Utility
                 int rearOffset = i - 1;
                 if (i == 0)
                 {
-                    pointValueList[i] = new Vector2(pointValueList[i].x, pointValueList[frontOffset].y);
+                    pointValueList[i] = new Vector2(pointValueList[i].x, pointValueList[Math.Min(frontOffset, pointValueList.Count - 1)].y);
                 }
                 else if (frontOffset > pointValueList.Count)
                 {
