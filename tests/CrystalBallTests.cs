@@ -110,6 +110,20 @@ public class CrystalBallTests
 		return p_graph.lineSeries.Select(s => s.GetComponent<WMG_Series>().seriesName);
 	}
 
+	[Fact]
+	public void ChartsOfOneLoadKeepTheirOwnFilters()
+	{
+		var app = Match();
+		var village = app.model.game.village.current;
+		Open(false);
+		// Marginal sets its MR option, and Demand its Effect, on the filter the charts are loaded with.
+		app.controller.game.village.crystalballCtrl.graphManager_l.Load(new List<ChartAsset> { village.GetCrystalballByEnum(Crystalball.CrystalBallView.Chart.Marginal),
+			village.GetCrystalballByEnum(Crystalball.CrystalBallView.Chart.Demand), village.GetCrystalballByEnum(Crystalball.CrystalBallView.Chart.DemandShift) }, "l");
+		Assert.Equal(new[] { "Human townsfolk", "Orc traders" }, SeriesNames(Boot.Scenes.Resolve(Content + ".Demand").GetComponent<WMG_Axis_Graph>()));
+		Assert.Equal(new[] { "Old", "New" }, SeriesNames(Boot.Scenes.Resolve(Content + ".DemandShift").GetComponent<WMG_Axis_Graph>()));
+		Game.Run("click view.ui.modal.crystalball.close modal.close");
+	}
+
 	static WMG_Axis_Graph Graph()
 	{
 		return new GameObject("graph").AddComponent<WMG_Axis_Graph>();

@@ -31,6 +31,9 @@ namespace Crystalball{
 		{
 			
 			VillageModel village = app.model.game.village;
+			// The demand shift chart plots by Effect, so it takes the filter as given, without the
+			// Effect the other demand charts add below.
+			JSONObject shiftFilter = new JSONObject (filterObject.ToString ());
 			
 			if (!isUpdate) {
 				Clear ();
@@ -89,7 +92,7 @@ namespace Crystalball{
 					
 					case Chart.DemandShift:
 						DemandChart demandShift = isUpdate ? obj.GetComponent<DemandChart> () : obj.AddComponent<DemandChart> ();					
-						demandShift.Load (village.game.data.crystalballData, village.current, filterObject);
+						demandShift.Load (village.game.data.crystalballData, village.current, shiftFilter);
 						demandShift.PlotDemandShift (false);
 						break;
 					

@@ -33,14 +33,14 @@ namespace Crystalball
 		protected VillageAsset villageAsset;
 
 		/// <summary>
-		/// Keeps references to the caller's list and filter object, so later SetField calls on the
-		/// filter also change the caller's object.
+		/// Keeps a reference to the caller's list and a copy of its filter object, so SetField calls
+		/// on the filter stay with this chart.
 		/// </summary>
 		public void Load(List<JSONObject> p_data, VillageAsset p_villageAsset, JSONObject p_filterObject){
 			wmgAxisGraph = GetComponent<WMG_Axis_Graph>();
 			pivotData = p_data;
 			villageAsset = p_villageAsset;
-			filterObject = p_filterObject;
+			filterObject = new JSONObject(p_filterObject.ToString());
 		}
 
 		/// <summary>
@@ -137,8 +137,8 @@ namespace Crystalball
 			categorySet = new string[]{ "Quantity" };
 			dataSet = new string[]{ "Price" };
 
-			// Writes to the shared filter object, so the MR option also applies to every later
-			// plot from this instance.
+			// Writes to this chart's copy of the filter, so the MR option also applies to every later
+			// plot from this instance until the next Load.
 			filterObject.SetField("options-MR", true);
 
 			wmgAxisGraph.graphType = WMG_Axis_Graph.graphTypes.LINE;
