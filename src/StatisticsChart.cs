@@ -38,8 +38,14 @@ public class StatisticsChart : MonoBehaviour {
 		for (var i = 0; i < csvFile.length; ++i){
 			fields.Add(csvFile.Get<string>(i, rowTitle));
 		}
-		// The first side child is the row template and is kept, so it sits above the new rows.
+		// The first side child is the row template and is kept, so it sits above the new rows; rows
+		// of an earlier call are dropped.
 		var cell = side.GetChild(0).gameObject;
+		for (var i = side.childCount - 1; i > 0; --i){
+			var row = side.GetChild(i);
+			row.SetParent(null);
+			Destroy(row.gameObject);
+		}
 		foreach (var field in fields){
 			var newRow = UtilityGroup.CreateObjectToParent(side, cell);
 			newRow.transform.FindChild("field").GetComponent<Text>().text = field;
