@@ -192,12 +192,13 @@ public class ServerTests
 	{
 		var app = Game.Start("game_zh-tw");
 		VillageAsset.Segment farmers = app.model.game.database.FindAllByTags<VillageAsset>("village")[0].segments[0];
-		foreach (bool up in new[] { true, false })
+		// Served; down; answered with an error (no such number of simulations).
+		foreach (string answer in new[] { "up", "down", "error" })
 		{
-			bool called = false;
+			bool called = false, up = answer == "up";
 			// The request asks the proxy on its own thread: the server is down from before it is sent.
-			Network.up = up;
-			try { Customers.RetrieveCustomerFromAPI(farmers.people, () => called = true); Game.Run("wait 0.1"); }
+			Network.up = answer != "down";
+			try { Customers.RetrieveCustomerFromAPI(answer == "error" ? -1 : farmers.people, () => called = true); Game.Run("wait 0.1"); }
 			finally { Network.up = true; }
 			Assert.True(called);
 			Assert.Equal(up, Customers.hasInternet);

@@ -245,6 +245,9 @@ public class AttributeManager {
                     Debug.Log("Connected");
 
                     var json = new JSONObject(response.DataAsText);
+                    // A reply without simulations (a server error) takes the bundled table as well.
+                    if (!json.HasField("simulations"))
+                        goto default;
 
                     List<JSONObject> simulationJSON = json.GetField("simulations").list;
 
@@ -263,8 +266,8 @@ public class AttributeManager {
                 default:
                     Debug.Log("No Internet");
 
-                    // Any state other than Finished, timeouts included, falls back to the bundled
-                    // table so the callback always runs.
+                    // Any state other than Finished, timeouts included, and a reply without
+                    // simulations fall back to the bundled table so the callback always runs.
                     TextAsset customerCSVTextAsset = Resources.Load<TextAsset>("Database/magitech-db - customer");
                     LoadLocalCustomerList(new CSVFile(customerCSVTextAsset.ToString()));
 
