@@ -192,14 +192,14 @@ public class VillageGameSolver : Model<MagiTech> {
                 {
 					//Case single element that better than 0
                     maxSurplus.quantity++;
-                }else if (maxSurplus.surplus > 0 && saleGroup[saleGroup.Count - 1].surplus > 0)
+                }else if (maxSurplus.surplus > 0 && saleGroup[1].surplus > 0)
                 {
 					//Case contest(More than one element that surplus is more than 0)
-                    var totalSurplus = saleGroup.Sum(x => x.surplus);
+                    var totalSurplus = saleGroup.Where(x => x.surplus > 0).Sum(x => x.surplus);
                     foreach (var productForSale in saleGroup)
                     {
-                        // Each seller gets an independent roll weighted by its share of total
-                        // surplus, so one villager may buy from several sellers or from none.
+                        // Each seller gets an independent roll weighted by its share of the total
+                        // positive surplus, so one villager may buy from several sellers or from none.
                         var lotteryResult = Utility.UtilityGroup.PercentageGame(productForSale.surplus / totalSurplus);
                         if (lotteryResult == true)
                         {

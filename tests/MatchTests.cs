@@ -179,21 +179,25 @@ public class MatchTests
 
 	// ---- the rules these jobs rest on ----
 
-	/// <summary>Four villagers of quality 5 liking p_like see a classic hat (quality 2) at p_price, maybe a rival's offer.</summary>
+	/// <summary>Four villagers of quality 5 liking p_like see a classic hat (quality 2) at p_price, maybe a rival's offer and a third hat at p_third.</summary>
 	[Theory]
 	[InlineData("classic", 14, 0, 0, null, 4, 0)]        // 5*2*1.5 - 14 = 1: all buy
 	[InlineData("classic", 15, 0, 0, null, 0, 0)]        // no surplus: a visit, no sale
 	[InlineData("classic", 15, 2, 0, null, 4, 0)]        // the seller's willingness to pay adds 2
 	[InlineData("classic", 14, 0, 16, "p-hat", 4, 0)]    // the rival's hat has no surplus
 	[InlineData("classic", 14, 0, 20, "p-potion", 4, 4)] // another product does not compete
-	public void PurchasesFollowTheSurplus(string p_like, int p_price, int p_wtp, int p_rival, string p_rivalProduct, int p_sold, int p_rivalSold)
+	// Two attractive hats contest whatever the rival's unattractive one: villagers of quality just
+	// over 5 leave the third hat a surplus of a millionth, so this one's share, over 0.9999, always sells.
+	[InlineData("classic", 5, 0, 20, "p-hat", 4, 0, 15, 5.000001f)]
+	public void PurchasesFollowTheSurplus(string p_like, int p_price, int p_wtp, int p_rival, string p_rivalProduct, int p_sold, int p_rivalSold, int p_third = 0, float p_quality = 5)
 	{
 		var app = Game.Start("game_zh-tw");
 		Village.current = Db.FindByGUID<VillageAsset>("v-meadow");
 		var segment = new VillageGameModel.Segment { asset = Village.current.segments[0], purchaseProbability = 1 };
 		segment.tempWillinessToPay["p"] = p_wtp;
 		segment.tempWillinessToPay["o"] = 0;
-		for (int i = 0; i < 4; i++) segment.villagers.Add(new VillageGameModel.Villager { quality = 5, preferMagicType = p_like });
+		segment.tempWillinessToPay["t"] = 0;
+		for (int i = 0; i < 4; i++) segment.villagers.Add(new VillageGameModel.Villager { quality = p_quality, preferMagicType = p_like });
 		Village.game.segments.Add(segment);
 		Func<string, string, int, Sale> offer = (seller, product, price) => {
 			var sale = new Sale { seller_id = seller, price = price, product = new Storage.Product(Db.FindByGUID<MagitechAsset>(product), 0) { magicType = "classic" } };
@@ -201,6 +205,7 @@ public class MatchTests
 			return sale;
 		};
 		Sale mine = offer("p", "p-hat", p_price), rival = p_rivalProduct == null ? new Sale() : offer("o", p_rivalProduct, p_rival);
+		if (p_third > 0) offer("t", "p-hat", p_third);
 		Village.game.solver.ConductPurchaseDecision(segment);
 		Assert.Equal(new[] { p_sold, p_rivalSold }, new[] { mine.quantity, rival.quantity });
 	}
