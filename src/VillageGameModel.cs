@@ -311,7 +311,8 @@ public class VillageGameModel : thelab.mvc.Model<MagiTech>
 
 	/// <summary>
 	/// Boosts and purchases reset for all villagers. Then the first floor(satisfied count ×
-	/// percentage) villagers are marked unsatisfied again; for example, 7 satisfied at 0.5 frees 3.
+	/// percentage) satisfied villagers are marked unsatisfied again; for example, 7 satisfied at 0.5
+	/// frees 3.
 	/// </summary>
 	public void RefulfillSegment(float percentage)
 	{
@@ -325,10 +326,11 @@ public class VillageGameModel : thelab.mvc.Model<MagiTech>
 				segment.tempWillinessToPay[vm.opponent.guid] = 0;
 				segment.villagers[n].purchaseSet.Clear();
 			}
+			List<Villager> satisfied = segment.villagers.FindAll(v => v.isSatisfied);
 			for (int n = 0 , length = Mathf.FloorToInt((segment.villagers.Count - segment.GetVillagerLeft().Count) * percentage) ; n < length ; n++)
 			{
-				segment.villagers[n].isSatisfied = false;
-				segment.villagers[n].purchaseSet.Clear();
+				satisfied[n].isSatisfied = false;
+				satisfied[n].purchaseSet.Clear();
 			}
 		}
 	}

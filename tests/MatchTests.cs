@@ -278,11 +278,11 @@ public class MatchTests
 		var app = Match(2, Cleared);
 		var segment = Village.game.segments[0];
 		string me = Village.player.guid, rival = Village.opponent.guid;
-		for (int i = 0; i < 7; i++) segment.villagers[i].Purchase(Village.player.storage.inventory[0], 0);
+		for (int i = 1; i < 8; i++) segment.villagers[i].Purchase(Village.player.storage.inventory[0], 0);
 		segment.tempWillinessToPay[me] = 3;
 		segment.tempWillinessToPay[rival] = 2;
 		EndTurn(true);
-		// The seven satisfied are free again with no purchases; the sales are gone.
+		// The seven satisfied (after one who is not) are free again with no purchases; the sales are gone.
 		Assert.Equal(segment.villagers.Count, segment.GetVillagerLeft().Count);
 		Assert.All(segment.villagers, v => Assert.Empty(v.purchaseSet));
 		Assert.Empty(segment.saleQueue);
