@@ -33,7 +33,8 @@ public class SpellHandler
                 
                 string productGUID = product.guid;
                 var tmp = vm.game.segments[village_index].saleQueue.Where((VillageGameModel.Segment.Sale sale) => { return sale.seller_id == seller.guid && sale.product.asset.guid == productGUID;});
-                int adjustedPrice = 0;
+                int adjustedPrice;
+                seller.assetSetting.TryGetValue(productGUID, out adjustedPrice);
                 foreach(var sale in tmp.ToList())
                 {
                     Debug.Log("Before Pricing : " + sale.price);

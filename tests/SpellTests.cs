@@ -81,6 +81,12 @@ public class SpellTests
 		Assert.Equal(11, sale.price);
 		Assert.Equal(11, vm.player.assetSetting["p-hat"]);
 		Assert.Equal("$11", Boot.Scenes.Resolve(G + "villagers.customer.2.player_list.quote_item(Clone).icon.price").GetComponent<TMPro.TextMeshProUGUI>().text);
+		// Cast where the hat is not quoted, it keeps the price set.
+		var json = new JSONObject();
+		json.AddField("product_name", "Hat");
+		json.AddField("villager_index", 0);
+		new SpellHandler().ImmediateEffectSpell(vm.player, app.model.game.database.FindByGUID<SpellAsset>("sp-pricing"), 0, vm, json);
+		Assert.Equal(11, vm.player.assetSetting["p-hat"]);
 	}
 
 	[Fact]
