@@ -63,6 +63,7 @@ public class RulesTests
 
 		storage.SetProductStatus("a", "classic", Storage.Product.Status.Quote);
 		Assert.Equal(1, storage.GetFreeStatusCount("a"));
+		Assert.Equal(2, storage.GetFreeStatusCount());
 		storage.SetProductType("a", "ice", "fire");
 		Assert.Equal(1, storage.GetStoredCount("a", "ice"));
 		storage.SetProductStatus(Storage.Product.Status.Idle);

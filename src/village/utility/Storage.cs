@@ -60,7 +60,7 @@ namespace village.utility
 
         public int GetFreeStatusCount(string p_guid = "")
         {
-            return inventory.FindAll((it) => { return p_guid != string.Empty ? it.asset.guid == p_guid && it.status == Product.Status.Idle : true; }).Count;
+            return inventory.FindAll((it) => { return (p_guid == string.Empty || it.asset.guid == p_guid) && it.status == Product.Status.Idle; }).Count;
         }
 
         public List<Product> GetUniqueProducts(List<Product> productList)
