@@ -63,7 +63,7 @@ public class VillageGameOutput
 		{
 			get
 			{
-				return this.price;
+				return this.price - this.cost;
 			}
 		}
 	}
