@@ -9,7 +9,7 @@ public class MagitechElement : Model<MagiTech> {
 	public long id;
 
 	public MagitechElement() {
-		System.Random r = new System.Random();
+		System.Random r = new System.Random(Guid.NewGuid().GetHashCode());
 		// id is random in 0 to 268435455, so two elements can share one.
 		id = (long)(r.NextDouble() * 268435455);
 	}
