@@ -26,15 +26,14 @@ public class OpponentAIBehavior : OpponentModel
     }
 
     /// <summary>
-    /// Returns false as soon as any product is already quoted, so the opponent lists at most one
-    /// new quote per check.
+    /// Skips products already quoted; true while an unquoted product has a segment left to offer it.
     /// </summary>
     private bool CheckSaleAvailability(List<VillageGameModel.Segment> segments){
         foreach (Storage.Product product in storage.GetUniqueProducts(storage.inventory))
         {
             if (product.status == Storage.Product.Status.Quote)
             {
-                return false;
+                continue;
             }
             foreach (VillageGameModel.Segment seg in segments)
             {
