@@ -252,16 +252,6 @@ namespace Utility
         {
             SortedList<string, List<Data>> dataTable = new SortedList<string, List<Data>>();
             string categoryKey = categoryOne[0];
-            List<string> categoryList = new List<string>();
-
-            for (int i = 0; i < filterLineIndex.Count; i++)
-            {
-                string categoryValue = GetJSONValue(demandData[filterLineIndex[i]].GetField(categoryKey));
-                if (!categoryList.Contains(categoryValue))
-                {
-                    categoryList.Add(categoryValue);
-                }
-            }
 
             for (int i = 0; i < dataList.Length; i++)
             {
