@@ -1,6 +1,6 @@
 // The start's scene building: the engine would load these scenes from the editor's scene files, which
-// are not in the project. Each scene is the application tree that its controllers look up
-// (shared/JOBS.md), built from the game's own classes; every other object the scene held is a blank
+// are not in the project. Each scene is the application tree that its controllers look up,
+// built from the game's own classes; every other object the scene held is a blank
 // placeholder of the engine stand-in.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The crystal ball's forecast charts (job 13): opened in a match through the start's commands, then
+// The crystal ball's forecast charts: opened in a match through the start's commands, then
 // the rules they rest on (the charts each action shows, pivot table).
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// A whole match against the computer (jobs 6, 8, 10, 12, 14) through the start's commands, then the rules.
+// A whole match against the computer through the start's commands, then the rules.
 using System;
 using System.Linq;
 using System.Text;
@@ -177,7 +177,7 @@ public class MatchTests
 		Assert.False(PlayerPrefs.HasKey("gameRecord"));
 	}
 
-	// ---- the rules these jobs rest on ----
+	// ---- the rules the match rests on ----
 
 	/// <summary>Four villagers of quality 5 liking p_like see a classic hat (quality 2) at p_price, maybe a rival's offer and a third hat at p_third.</summary>
 	[Theory]

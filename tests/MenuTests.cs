@@ -1,4 +1,4 @@
-// Jobs 3, 4 and 16: settings, library and quiz, story; then the rules they rest on.
+// Settings, library and quiz, story; then the rules they rest on.
 using Boot;
 using UnityEngine;
 using UnityEngine.UI;

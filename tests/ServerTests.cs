@@ -1,4 +1,4 @@
-// Jobs 17 multiplayer, 7 ranking, 12 records, 18 customer data against the running server stand-ins
+// Multiplayer, ranking, records and customer data against the running server stand-ins
 // (stubs/server; .ci/run starts them), then the rules. HttpClient reads the proxy setting once per
 // process: it is set before any request, to the stand-in, or while `up` is false a closed port (down).
 using System;

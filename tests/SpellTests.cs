@@ -1,4 +1,4 @@
-// Spells in a match against the computer (job 11): cast through the start's commands, then the rules.
+// Spells in a match against the computer: cast through the start's commands, then the rules.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
