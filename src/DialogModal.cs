@@ -80,8 +80,8 @@ public class DialogModal : Modal
 		// fires at most once.
 		Action<string> e = OnClose;
 		OnClose = null;
-		((RectTransform)dialog_l).gameObject.SetActive(false);
-		((RectTransform)dialog_s).gameObject.SetActive(false);
+		dialog_l.gameObject.SetActive(false);
+		dialog_s.gameObject.SetActive(false);
 		if(e != null)
 		{
 			e(result);
