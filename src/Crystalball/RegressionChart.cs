@@ -130,8 +130,8 @@ namespace Crystalball
 		public void BeautifyAxisLabel(WMG_Axis axis){
 			axis.axisLabels.Clear();
 
-			float maxValue = (float)axis.AxisMaxValue;
-			float minValue = (float)axis.AxisMinValue;
+			float maxValue = axis.AxisMaxValue;
+			float minValue = axis.AxisMinValue;
 			var tempSteps = minValue;
 			var maxMinDifferenceValue = maxValue - minValue;
 
