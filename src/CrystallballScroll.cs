@@ -39,9 +39,7 @@ public class CrystallballScroll : View<MagiTech>, IBeginDragHandler, IEndDragHan
 			bttn [i] = content.GetChild (i);
 		}
 		
-		int bttnLength = bttn.Length;
-		
-		distance = new float[bttnLength];
+		distance = new float[bttn.Length];
 		
 		SetDistance ();
 		
