@@ -10,8 +10,7 @@ public class FrameView : View<MagiTech>
 	public float time;
 	void Awake()
 	{
-		Frame[] ls = GetComponentsInChildren<Frame>();
-		frames = new List<Frame>(ls);
+		frames = new List<Frame>(GetComponentsInChildren<Frame>());
 	}
 	public Frame GetFrame(FrameType p_type)
 	{
