@@ -36,11 +36,11 @@ namespace Crystalball
 		}
 
 		public void Plot(List<Vector2> data, string spellName){
-			var dataSerie = mWMGAxisGraph.addSeries();
-			dataSerie.lineColor = new Color32(52, 152, 219, 255);
+			var lineSerie = mWMGAxisGraph.addSeries();
+			lineSerie.lineColor = new Color32(52, 152, 219, 255);
 			// Alpha 0 hides the line series' points, so only the fitted line shows.
-			dataSerie.pointColor = new Color32(52, 152, 219, 0);
-			dataSerie.seriesName = "Regression line";
+			lineSerie.pointColor = new Color32(52, 152, 219, 0);
+			lineSerie.seriesName = "Regression line";
 
 			var R2Serie = mWMGAxisGraph.addSeries();
 			R2Serie.lineColor = new Color32(39, 174, 96, 0);
@@ -74,8 +74,8 @@ namespace Crystalball
 
 			// The line spans x 0 to the largest x, drawn from the fitted formula at those two
 			// ends.
-			dataSerie.pointValues.Add (new Vector2 (0, f(0)));
-			dataSerie.pointValues.Add (new Vector2 (maxValue, f(maxValue)));
+			lineSerie.pointValues.Add (new Vector2 (0, f(0)));
+			lineSerie.pointValues.Add (new Vector2 (maxValue, f(maxValue)));
 
 			// Runs after the y max is set to 100, so labels come out with step 10, for example 0,
 			// 20, ..., 100.
