@@ -90,9 +90,9 @@ namespace Crystalball
 			// has filled the graph.
 			foreach(GameObject series in wmgAxisGraph.lineSeries){
 
-				RectTransform axisLabel = series.transform.FindChild("nodeParent").GetComponent<RectTransform>();
+				RectTransform nodeParent = series.transform.FindChild("nodeParent").GetComponent<RectTransform>();
 				// Shifts the bar nodes 13 units left in local space.
-				axisLabel.localPosition = new Vector3(axisLabel.localPosition.x-13f, axisLabel.localPosition.y, axisLabel.localPosition.z);
+				nodeParent.localPosition = new Vector3(nodeParent.localPosition.x-13f, nodeParent.localPosition.y, nodeParent.localPosition.z);
 
 				// A first point at x 0 is reset to the origin, so the first bar starts from y 0.
 				if (series.GetComponent<WMG_Series>().pointValues[0].x == 0){
@@ -107,7 +107,7 @@ namespace Crystalball
 					Vector2 pos =  new Vector2(-198+400 ,-8+262);
 					hintArrow.enabled = true;
 					hintArrow.rectTransform.localPosition = pos;
-					axisLabel.GetChild(barIndex).GetComponent<Image>().color = Color.yellow;
+					nodeParent.GetChild(barIndex).GetComponent<Image>().color = Color.yellow;
 				} else {
 					hintArrow.enabled = false;
 				}
