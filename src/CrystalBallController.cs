@@ -40,11 +40,11 @@ public class CrystalBallController : Controller<MagiTech>
 			break;
 		case "crystalball.changeTab@click":
 			ButtonView btnView = p_target as ButtonView;
-			StringTag station = btnView.GetComponent<StringTag>();
-			CrystalBallView.Chart index = global::Utility.UtilityGroup.ParseEnum<CrystalBallView.Chart>(station.name);
+			StringTag chartTag = btnView.GetComponent<StringTag>();
+			CrystalBallView.Chart chart = global::Utility.UtilityGroup.ParseEnum<CrystalBallView.Chart>(chartTag.name);
 
 			var v_lib = app.view.ui.modal.GetModal<CrystalBallModal>().crystallibrary;
-			var chartAsset = app.model.game.village.current.GetCrystalballByEnum(index);
+			var chartAsset = app.model.game.village.current.GetCrystalballByEnum(chart);
 			v_lib.Load(chartAsset);
 			break;
 		}
