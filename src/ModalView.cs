@@ -19,8 +19,7 @@ public class ModalView : View<MagiTech>
 	void Awake()
 	{
 		m_bkg_fade = transform.FindChild("background").GetComponent<Fade>();
-		Modal[] ls = GetComponentsInChildren<Modal>();
-		modals = new List<Modal>(ls);
+		modals = new List<Modal>(GetComponentsInChildren<Modal>());
 	}
 
 	public Modal GetModal(ModalType p_type)
@@ -35,8 +34,7 @@ public class ModalView : View<MagiTech>
 	}
 	public void Open(ModalType p_type)
 	{
-		Modal mod = GetModal(p_type);
-		Open(mod);
+		Open(GetModal(p_type));
 	}
 	public void Open(Modal p_modal)
 	{
