@@ -179,10 +179,8 @@ public class LibraryModal : Modal
 
 		public void Load(string fileName)
 		{
-			string webUrl = string.Empty;
 			// Pages are read from the Android asset folder.
-			webUrl = "file:///android_asset/library/" + fileName + ".html";
-			_webview.url = webUrl;
+			_webview.url = "file:///android_asset/library/" + fileName + ".html";
 			_webview.Load();
 		}
 
