@@ -43,8 +43,7 @@ public class PreferenceModel : Model<MagiTech> {
     }
 
     public Preference GetExtraReputation(MagitechAsset asset, int linkQuality){
-        var statIndex = GetStat(asset.quality - linkQuality);
-        return GetPreferneceByStat(statIndex);
+        return GetPreferneceByStat(GetStat(asset.quality - linkQuality));
     }
 
     
