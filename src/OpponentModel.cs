@@ -39,19 +39,19 @@ public class OpponentModel : SellerModel {
                 case QueueAction.ActionType.Product:
                     // The built text is never shown; the only lasting effects are the segment
                     // refresh and the revenue added to coins.
-                    var tester = action.product;
-                    string module = string.Empty;
-                    module += "+ " + tester.quantity + " Sale\n";
-                    module += "+ " + tester.revenue + " Revenue\n";
+                    var sale = action.product;
+                    string message = string.Empty;
+                    message += "+ " + sale.quantity + " Sale\n";
+                    message += "+ " + sale.revenue + " Revenue\n";
                     
                     m.RefreshSegment();
-                    coins += tester.revenue;
+                    coins += sale.revenue;
                     break;
                 case QueueAction.ActionType.Spell:
 
-                    module = string.Empty;
-                    module += "+ Cast Spell\n";
-                    module += "+ " + action.spell.name + "\n";
+                    message = string.Empty;
+                    message += "+ Cast Spell\n";
+                    message += "+ " + action.spell.name + "\n";
 
                     break;
             }
