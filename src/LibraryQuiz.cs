@@ -26,7 +26,7 @@ public class LibraryQuiz : View<MagiTech>
 	}
 
 	private int m_questionIndex;
-	private int selectedQues;
+	private int selectedChoice;
 
 	private CanvasGroup group
 	{
@@ -92,14 +92,14 @@ public class LibraryQuiz : View<MagiTech>
 	public void ClickQuestion(Button b)
 	{
 		// Choice objects are named by their 1-based number, so the name is the selected choice.
-		selectedQues = int.Parse(b.name);
+		selectedChoice = int.Parse(b.name);
 		UtilityGroup.HightLight(b, answerGroup);
 	}
 
 	public void Submit()
 	{
 		//choices are numbered from 1, so -1 means nothing selected
-		if (selectedQues > 0 && selectedQues == quizList[m_questionIndex].answer)
+		if (selectedChoice > 0 && selectedChoice == quizList[m_questionIndex].answer)
 		{
 			// A correct last answer only changes the mood; the submit button keeps calling Submit.
 			if (m_questionIndex + 1 < quizList.Count)
@@ -154,7 +154,7 @@ public class LibraryQuiz : View<MagiTech>
 	/// </summary>
 	public void Reset()
 	{
-		selectedQues = -1;
+		selectedChoice = -1;
 		avatarMood.sprite = UtilityGroup.LoadSpriteFromMulti(moodSprite, "Indifferent");
 		submitButton.GetComponentInChildren<Text>().text = "SUBMIT";
 		submitButton.onClick.RemoveAllListeners();
