@@ -153,9 +153,9 @@ public class InputView : View<MagiTech>
 			Gizmos.color = Color.red;
 			Gizmos.DrawSphere(pos, 0.05f);
 		}
-		Vector3 pos2 = mapMousePosition;
+		Vector3 mousePos = mapMousePosition;
 		Gizmos.color = Color.green;
-		Gizmos.DrawSphere(pos2, 0.05f);
+		Gizmos.DrawSphere(mousePos, 0.05f);
 	}
 
 }
