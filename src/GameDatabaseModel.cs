@@ -20,7 +20,7 @@ public class GameDatabaseModel : Model<MagiTech> {
 			return (T)this.assets[i];
 		}
 		Log("FindByGUID [" + p_guid + "] not found!");
-		return (T)null;
+		return null;
 	}
 
 	public MagitechAsset FindByGUID(string p_guid) {
@@ -54,7 +54,7 @@ public class GameDatabaseModel : Model<MagiTech> {
 			if (isFound) return (T)element;
 		}
 
-		return (T)null;
+		return null;
 	}
 
 	public List<T> FindAllByTags<T>(params string[] p_tags) where T : MagitechElement {
@@ -99,7 +99,7 @@ public class GameDatabaseModel : Model<MagiTech> {
 		for (int i = 0; i < this.assets.Count; i++) {
 			if (this.assets[i].name == p_name) return (T)this.assets[i];
 		}
-		return (T)null;
+		return null;
 	}
 
 	public MagitechAsset FindByName(string p_name) {
