@@ -23,7 +23,7 @@ public class SpellController : Controller<MagiTech>
 		switch (p_event)
 		{
 		case "spell.customer@drop":
-			var urinetown_sp = (GameObject)p_data[1];
+			var v_sp = (GameObject)p_data[1];
 			var droped_customer = (DropView)p_target;
 			// The customer's segment index is the sibling position of the enclosing CanvasGroup,
 			// so segment order must match the view order.
@@ -31,7 +31,7 @@ public class SpellController : Controller<MagiTech>
 
 			VillageGameModel.Segment segment = vm.game.segments[villager_index];
 
-			SpellAsset cur_spell = app.model.game.database.FindByGUID<SpellAsset>(urinetown_sp.GetComponent<StringTag>().tagList[1]);
+			SpellAsset cur_spell = app.model.game.database.FindByGUID<SpellAsset>(v_sp.GetComponent<StringTag>().tagList[1]);
 			var lang = app.model.lang;
 
 			// No spell is cast during theater time; this check comes after the lookups, so they
