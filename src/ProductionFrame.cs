@@ -204,7 +204,7 @@ public class ProductionFrame : View<MagiTech>
 		//  “itemType”:”Product”
 		//}
 
-		List<List<village.utility.Storage.Product>> productByCost = productOrderQueue.GroupBy(a=>a.asset.guid).Select(grp => grp.ToList()).ToList();
+		List<List<village.utility.Storage.Product>> productByGuid = productOrderQueue.GroupBy(a=>a.asset.guid).Select(grp => grp.ToList()).ToList();
 
 		// Units are grouped by asset guid, so one entry per product with quantity and summed cost,
 		// e.g. 2 units at cost 7 add 14.
@@ -212,7 +212,7 @@ public class ProductionFrame : View<MagiTech>
 	
 		JSONObject products = new JSONObject(JSONObject.Type.ARRAY);
 		int p_cost = 0;
-		foreach( List<village.utility.Storage.Product> list in productByCost) { 
+		foreach( List<village.utility.Storage.Product> list in productByGuid) { 
 			JSONObject product = new JSONObject();
 			product.AddField("quantity", list.Count);
 			product.AddField("name",list.First().asset.name);
