@@ -66,8 +66,8 @@ public class StatisticsChart : MonoBehaviour {
 			UtilityGroup.CreateObjectToParent(column.transform, stateCellPrefab).GetComponentInChildren<Text>().text = col;
 
 			for (var j = 0; j < csvFile.length; ++j){
-				var index = UtilityGroup.CreateObjectToParent(column.transform,stateCellPrefab).GetComponentInChildren<Text>();
-				index.text = csvFile.Get<string>(j, col);
+				var cellText = UtilityGroup.CreateObjectToParent(column.transform,stateCellPrefab).GetComponentInChildren<Text>();
+				cellText.text = csvFile.Get<string>(j, col);
 			}
 		}
 	}
