@@ -310,7 +310,7 @@ namespace Utility
                 seriesArray[i].seriesName = dataList[i];
             }
 
-            int j2 = 0;
+            int categoryIndex = 0;
             foreach (var item in categoryKeyList)
             {
                 for (int i = 0; i < dataTable[item].Count; i++)
@@ -321,13 +321,13 @@ namespace Utility
                     {
                         // A non-numeric category is placed at its position in the sorted key list,
                         // starting at 0.
-                        inputValue = j2;
+                        inputValue = categoryIndex;
                     }
                     newSeries.pointValues.Add(new Vector2(inputValue, dataTable[item][i].Get(currentAction)));
                     xList.Add(inputValue);
                     yList.Add(dataTable[item][i].Get(currentAction));
                 }
-                j2++;
+                categoryIndex++;
             }
 
             for(int i = 0; i < seriesArray.Length; i++)
@@ -467,26 +467,26 @@ namespace Utility
                 string currentCategoryOneValue = GetJSONValue(demandData[indexCount].GetField(categoryOne[0]));
                 string currentValue = GetJSONValue(demandData[indexCount].GetField(dataList[0]));
 
-                float convertedInt;
+                float convertedValue;
 
-                if (float.TryParse(currentValue, out convertedInt))
+                if (float.TryParse(currentValue, out convertedValue))
                 {
                     if (dataTable.ContainsKey(currentCategoryTwoValue))
                     {
                         if (dataTable[currentCategoryTwoValue].ContainsKey(currentCategoryOneValue))
                         {
-                            dataTable[currentCategoryTwoValue][currentCategoryOneValue].sum += convertedInt;
+                            dataTable[currentCategoryTwoValue][currentCategoryOneValue].sum += convertedValue;
                             dataTable[currentCategoryTwoValue][currentCategoryOneValue].count++;
                         }
                         else
                         {
-                            Data newData = new Data(convertedInt);
+                            Data newData = new Data(convertedValue);
                             dataTable[currentCategoryTwoValue].Add(currentCategoryOneValue, newData);
                         }
                     }
                     else
                     {
-                        Data currentData = new Data(convertedInt);
+                        Data currentData = new Data(convertedValue);
                         Dictionary<string, Data> tmpCategoryOneDic = new Dictionary<string, Data>();
                         tmpCategoryOneDic.Add(currentCategoryOneValue, currentData);
 
@@ -587,9 +587,9 @@ namespace Utility
             // with float.ToString, so "05" becomes "5".
             if (axisList.All(s => float.TryParse(s, out temp)))
             {
-                var intAxisList = axisList.Select(s => float.Parse(s)).ToList();
-                intAxisList.Sort();
-                axisList = intAxisList.Select(s => s.ToString()).ToList();
+                var floatAxisList = axisList.Select(s => float.Parse(s)).ToList();
+                floatAxisList.Sort();
+                axisList = floatAxisList.Select(s => s.ToString()).ToList();
 
             }
             switch (axis)
@@ -652,7 +652,7 @@ namespace Utility
 
         public void AddMarginalCost(WMG_Axis_Graph mgraph)
         {
-            WMG_Series mrSeries = mgraph.addSeries();
+            WMG_Series mcSeries = mgraph.addSeries();
             var newValues = new WMG_List<Vector2>();
 
             // The cost is read from the first filtered row's "Cost" field, so it throws when no
@@ -661,10 +661,10 @@ namespace Utility
             newValues.Add(new Vector2(0, cost));
             newValues.Add(new Vector2(Mathf.CeilToInt(mgraph.xAxis.AxisMaxValue), cost));
 
-            mrSeries.pointValues.AddRange(newValues);
-            mrSeries.pointColor = marginalCostColor;
-            mrSeries.lineColor = marginalCostColor;
-            mrSeries.seriesName = "MC";
+            mcSeries.pointValues.AddRange(newValues);
+            mcSeries.pointColor = marginalCostColor;
+            mcSeries.lineColor = marginalCostColor;
+            mcSeries.seriesName = "MC";
         }
 
         /// <summary>
