@@ -680,8 +680,7 @@ namespace Utility
             float min = axis.AxisMinValue;
             float labelValue = min;
             float range = Mathf.Abs(min - max);
-            int f = 10;
-            int unit = (int)(range / f);
+            int unit = (int)(range / 10);
             unit = (unit < 50) ? UtilityGroup.RoundUp(unit) : UtilityGroup.RoundHundredUp(unit);
             // A range under 10 yields a step of 0, which would otherwise loop forever.
             unit = unit == 0 ? 1 : unit;
@@ -814,8 +813,7 @@ namespace Utility
                         }
                         else if (pointValueList[frontOffset].y != 0)
                         {
-                            var temp = (pointValueList[frontOffset].y + pointValueList[rearOffset].y) / 2;
-                            pointValueList[i] = new Vector2(pointValueList[i].x, temp);
+                            pointValueList[i] = new Vector2(pointValueList[i].x, (pointValueList[frontOffset].y + pointValueList[rearOffset].y) / 2);
                             break;
                         }
 
