@@ -27,7 +27,7 @@ public class VillageController:Controller<MagiTech> {
 	/// </summary>
 	public override void OnNotification(string p_event, UnityEngine.Object p_target, params object[] p_data) {
 		VillageGameModel m_game = app.model.game.village.game;
-		VillageGameView ctrl = app.view.ui.village.game;
+		VillageGameView v_game = app.view.ui.village.game;
 		VillageModel m_village = app.model.game.village;
 		switch (p_event) {
 		// Resets per-match state before the versus message; PrepareAllGameData runs only after the
@@ -42,24 +42,24 @@ public class VillageController:Controller<MagiTech> {
 			app.view.ui.village.levelMap.Hide (0f);
 			m_village.player.InitialSetting(m_village.current);
 			app.view.ui.village.result.Clear ();
-			ctrl.tradeAnim.Exit();
+			v_game.tradeAnim.Exit();
 			// Model segments and the customer view are cleared together so drop-zone indices stay
 			// aligned.
 			m_game.segments.Clear();
-			ctrl.customer.ClearSegment();
+			v_game.customer.ClearSegment();
 			// spells
 			spellCtrl.spellHandler=new SpellHandler();
 			// lab
 			vCtrlView = app.view.game.villageCtrlView.GetVillageControl(ServerController.isMultiMode);
 			// hud
 			app.view.ui.hud.SetMode (HudView.Mode.VillageGame);
-			ctrl.Show (0);
-			ctrl.ChangeBackground (null, 0);
+			v_game.Show (0);
+			v_game.ChangeBackground (null, 0);
 			// Round is zero-based; the HUD shows round + 1.
 			m_game.round = 0;
 			//---- VERSUS / BATTLE MESSAGE ---
-			ctrl.SetVillageBattleMessage(m_village.player, null, m_village.current);
-			ctrl.PlayBattleMessage(true);
+			v_game.SetVillageBattleMessage(m_village.player, null, m_village.current);
+			v_game.PlayBattleMessage(true);
 			vCtrlView.GameStart(()=>{
 				PrepareAllGameData();
 			});
@@ -128,7 +128,7 @@ public class VillageController:Controller<MagiTech> {
 				// Marking the product as Quote removes it from normal store display after
 				// UpdateStore.
 				m_village.player.storage.SetProductStatus(mgtk_item.guid, prod_items.magicType, Storage.Product.Status.Quote);	
-				ctrl.customer.ProductQuoteUp(dropZone, prod_items, seller, sale.price); 
+				v_game.customer.ProductQuoteUp(dropZone, prod_items, seller, sale.price); 
 
 				// The same drop is mirrored to the lab view so the other side can replay it.
 				JSONObject server_data = new JSONObject();
@@ -169,7 +169,7 @@ public class VillageController:Controller<MagiTech> {
 				server_data.AddField("mana", m_village.player.mana);
 				vCtrlView.EndRoundClick(server_data);
 
-				ctrl.SetRoundReady(true);
+				v_game.SetRoundReady(true);
 				m_game.DelayState(0.2f, VillageGameState.RoundReady);
 
 			} else {
@@ -181,7 +181,7 @@ public class VillageController:Controller<MagiTech> {
 						server_data.AddField("mana", m_village.player.mana);
 						vCtrlView.EndRoundClick(server_data);
 
-						ctrl.SetRoundReady(true);
+						v_game.SetRoundReady(true);
 						m_game.DelayState(0.2f, VillageGameState.RoundReady);
 					}
 				}, new string[]{"Confirm", "Cancel"});
