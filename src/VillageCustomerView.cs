@@ -166,16 +166,16 @@ public class VillageCustomerView : View<MagiTech>
         VillageGameView c = app.view.ui.village.game;
         Transform villager = transform.GetChild(villagerId);
 
-        Transform position = c.Find<Transform>("content." + player.position + ".avatar");
+        Transform avatar = c.Find<Transform>("content." + player.position + ".avatar");
 
         GameObject linePrefab = Resources.Load<GameObject>("Prefab/Village_Battle/Villager/line");
 
         RectTransform line = UtilityGroup.CreateObjectToParent(transform.parent.parent.Find("component/lineGroup"), linePrefab).GetComponent<RectTransform>();
-        Vector3 diff = villager.position - position.position;
+        Vector3 diff = villager.position - avatar.position;
 
         line.sizeDelta = new Vector2(diff.magnitude, 2);
         line.pivot = new Vector2(0.0f, 0.5f);
-        line.position = position.position;
+        line.position = avatar.position;
         // Atan2 gives the angle of the difference vector: diff (1,1) gives 45 degrees.
         float angle = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg;
         line.localRotation = Quaternion.Euler(0, 0, angle);
