@@ -262,7 +262,7 @@ public class VillageCustomerView : View<MagiTech>
 
     }
 
-    public GameObject SetItemToList(VillageAsset.Segment a, Transform parent, string prefab)
+    public GameObject SetItemToList(VillageAsset.Segment segmentAsset, Transform parent, string prefab)
     {
 
         GameObject prefabType = Resources.Load<GameObject>("Prefab/Village_Battle/" + prefab);
@@ -273,7 +273,7 @@ public class VillageCustomerView : View<MagiTech>
         // could otherwise appear scaled.
         t.GetComponent<RectTransform>().localScale = Vector3.one;
 
-        t.transform.Find("icon").GetComponent<Image>().sprite = a.image;
+        t.transform.Find("icon").GetComponent<Image>().sprite = segmentAsset.image;
 
 
         return t;
