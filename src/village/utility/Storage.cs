@@ -65,11 +65,9 @@ namespace village.utility
 
         public List<Product> GetUniqueProducts(List<Product> productList)
         {
-            var tmp = productList.GroupBy(g => new { guid = g.asset.guid, type = g.magicType })
+            return productList.GroupBy(g => new { guid = g.asset.guid, type = g.magicType })
                   .Select(g => g.First())
                   .ToList();
-
-            return tmp;
         }
 
         public void SetProductStatus(string p_guid, string magicType, Product.Status p_status)
