@@ -83,7 +83,7 @@ public class VillageGameSolver : Model<MagiTech> {
             resultList.AddRange(m.game.GetSpellQueueFromRound(m.game.round, villagerIndex));
             // Orders actions by the red channel of the seller colour, which decides the animation
             // order between sellers.
-            resultList = resultList.OrderBy(seller => seller.color.r).ToList();
+            resultList = resultList.OrderBy(action => action.color.r).ToList();
 
             animView.Load(resultList, m.game.segments[villagerIndex], villagerIndex);
             m.game.RefreshSegment();
