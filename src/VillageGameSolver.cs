@@ -99,7 +99,7 @@ public class VillageGameSolver : Model<MagiTech> {
     public List<Sale> CollectSellerInput(List<Segment> segments, System.Action<JSONObject> callback){
         VillageModel m = app.model.game.village;
         List<Sale> saleList = new List<Sale>();
-        JSONObject tester = new JSONObject(JSONObject.Type.ARRAY);
+        JSONObject salesJson = new JSONObject(JSONObject.Type.ARRAY);
 
 		// Without clearing, totalVisit.Add would throw for a segment index already present from an
 		// earlier round.
@@ -119,9 +119,9 @@ public class VillageGameSolver : Model<MagiTech> {
             jsonObject.AddField("quantity", sale.quantity);
             jsonObject.AddField("price", sale.price);
             jsonObject.AddField("surplus", sale.surplus);
-            tester.Add(jsonObject);
+            salesJson.Add(jsonObject);
         }
-        callback(tester);
+        callback(salesJson);
         return saleList;
     }
 
