@@ -51,7 +51,7 @@ public class VillageView : View<MagiTech>
 
     public void BackToMenu()
     {
-        ((BaseApplication)app).SceneLoad("menu", new string[0]);
+        app.SceneLoad("menu", new string[0]);
     }
     
     /// <summary>
