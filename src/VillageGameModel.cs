@@ -302,8 +302,7 @@ public class VillageGameModel : thelab.mvc.Model<MagiTech>
 				SellerModel seller = app.model.game.village.FindPlayerByGUID(spell_pair.Key);
 				foreach (Segment.Spell spell in spell_pair.Value)
 				{
-					var spellController = app.controller.game.village.spellCtrl;
-					spellController.spellHandler.ImmediateEffectSpell(seller, spell.asset, spell.actionIndex, app.model.game.village, spell.extra_info);
+					app.controller.game.village.spellCtrl.spellHandler.ImmediateEffectSpell(seller, spell.asset, spell.actionIndex, app.model.game.village, spell.extra_info);
 				}
 			}
 		}
