@@ -28,17 +28,17 @@ public class ScreenView : View<MagiTech>
 	}
 	public virtual void Hide()
 	{
-		CanvasGroup exam_group = GetComponent<CanvasGroup>();
-		Utility.UIUtility.Fade(exam_group, 0);
-		exam_group.blocksRaycasts = exam_group.interactable = false;
+		CanvasGroup group = GetComponent<CanvasGroup>();
+		Utility.UIUtility.Fade(group, 0);
+		group.blocksRaycasts = group.interactable = false;
 		// Culled 0.1 s later so the fade-out has time to show first.
 		Cull(true, 0.1f);
 	}
 	public virtual void Show()
 	{
-		CanvasGroup exam_group = GetComponent<CanvasGroup>();
-		Utility.UIUtility.Fade(exam_group, 1);
-		exam_group.blocksRaycasts = exam_group.interactable = true;
+		CanvasGroup group = GetComponent<CanvasGroup>();
+		Utility.UIUtility.Fade(group, 1);
+		group.blocksRaycasts = group.interactable = true;
 		Cull(false);
 	}
 }
