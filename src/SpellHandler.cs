@@ -25,14 +25,14 @@ public class SpellHandler
             case "Pricing":
             {
                 MagitechAsset product = vm.app.model.game.database.FindByName<MagitechAsset>(jsonObject.GetField("product_name").str);
-                int village_index = (int)jsonObject.GetField("villager_index").n;
-                if (product == null || village_index < 0 || village_index >= vm.game.segments.Count)
+                int villager_index = (int)jsonObject.GetField("villager_index").n;
+                if (product == null || villager_index < 0 || villager_index >= vm.game.segments.Count)
                 {
                     break;
                 }
                 
                 string productGUID = product.guid;
-                var tmp = vm.game.segments[village_index].saleQueue.Where((VillageGameModel.Segment.Sale sale) => { return sale.seller_id == seller.guid && sale.product.asset.guid == productGUID;});
+                var tmp = vm.game.segments[villager_index].saleQueue.Where((VillageGameModel.Segment.Sale sale) => { return sale.seller_id == seller.guid && sale.product.asset.guid == productGUID;});
                 int adjustedPrice;
                 seller.assetSetting.TryGetValue(productGUID, out adjustedPrice);
                 foreach(var sale in tmp.ToList())
