@@ -8,7 +8,7 @@ using static VillageGameModel;
 /// </summary>
 public interface VillageCtrlInterface
 {
-    void ProductSpellDrop(JSONObject q);
+    void ProductSpellDrop(JSONObject p_json);
     void InventoryUpdate(JSONObject inventoryData);
     //장사시작버튼
     void EndRoundClick(JSONObject inventoryData);
