@@ -42,15 +42,15 @@ namespace Crystalball
 			lineSerie.pointColor = new Color32(52, 152, 219, 0);
 			lineSerie.seriesName = "Regression line";
 
-			var R2Serie = mWMGAxisGraph.addSeries();
-			R2Serie.lineColor = new Color32(39, 174, 96, 0);
-			R2Serie.pointColor = new Color32(39, 174, 96, 255);
-			R2Serie.seriesName = "Data";
-			R2Serie.hideLines = true;
-			R2Serie.UseXDistBetweenToSpace = false;
+			var dataSerie = mWMGAxisGraph.addSeries();
+			dataSerie.lineColor = new Color32(39, 174, 96, 0);
+			dataSerie.pointColor = new Color32(39, 174, 96, 255);
+			dataSerie.seriesName = "Data";
+			dataSerie.hideLines = true;
+			dataSerie.UseXDistBetweenToSpace = false;
 
 			for (int i = 0; i < data.Count; i++){
-				R2Serie.pointValues.Add(data[i]);
+				dataSerie.pointValues.Add(data[i]);
 			}
 
 			var vectorData = Vector2ToFloat(data);
